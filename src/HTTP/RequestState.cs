@@ -1,0 +1,12 @@
+/*
+ * HTTP request states in order: waiting, reading, then done.
+ */
+namespace HTTP
+{
+    public enum RequestState
+    {
+        Waiting,
+        Reading,
+        Done
+    }
+}
