@@ -48,6 +48,8 @@ public class AppSettings
     {
         get
         {
+            if (!string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("SERVER_HOST")))
+                return System.Environment.GetEnvironmentVariable("SERVER_HOST");
             switch (Environment)
             {
                 case Environments.STAGING:

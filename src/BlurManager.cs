@@ -9,6 +9,11 @@ public class BlurManager : MonoBehaviour
 
     public void ToBlur()
     {
+        foreach (BlurOptimized blurComponent in blurComponents)
+        {
+            blurComponent.enabled = true;
+            StartCoroutine(ToBlurAnim(blurComponent));
+        }
     }
 
     IEnumerator ToBlurAnim(BlurOptimized blurComponent)
@@ -29,6 +34,10 @@ public class BlurManager : MonoBehaviour
 
     public void FromBlur()
     {
+        foreach (BlurOptimized blurComponent in blurComponents)
+        {
+            StartCoroutine(FromBlurAnim(blurComponent));
+        }
     }
 
     IEnumerator FromBlurAnim(BlurOptimized blurComponent)

@@ -479,7 +479,7 @@ public class EncodeJSON
         for(int i=0;i<kids.Count;i++)
         {
             if ((kids[i].FlagUpdate == KidFlagUpdate.STATE_UPDATE || kids[i].FlagUpdate == KidFlagUpdate.STATE_UPDATE_WITH_AVATAR || kids[i].FlagUpdate == KidFlagUpdate.STATE_DELETE) 
-            &&	kids[i].flagSend == KidFlagSending.NotSend)
+            &&	kids[i].flagSend == KidFlagSend.STATE_NONE)
             {
                 Dictionary<string, object> tab = new Dictionary<string, object>(3); 
 				string metho = ConstantRequest.PUT_REQUEST;
@@ -507,7 +507,7 @@ public class EncodeJSON
                 
             }
             else if (kids[i].FlagUpdate == KidFlagUpdate.STATE_CREATE &&
-			         kids[i].flagSend == KidFlagSending.NotSend)
+			         kids[i].flagSend == KidFlagSend.STATE_NONE)
             {	
                 Dictionary<string, object> tab = new Dictionary<string, object>(3); 
 				string metho = ConstantRequest.POST_REQUEST;

@@ -13,6 +13,7 @@ public class IcebergMovement : MonoBehaviour
 
 	void Start () 
     {
+        icebergRectTransform = GetComponent<RectTransform>();
         SlideIn();
 
         targetPosition = icebergRectTransform.gameObject.transform.position;

@@ -20,7 +20,7 @@ public class MainMenuController : MonoBehaviour
             specifiqueMenuUISlide.closedAtStart = false;
             FindObjectOfType<DashboardController>().OpenPracticeMenuInstant();
 
-            if (GameModeStateManager.Instance.currentPracticeMode == PracticeModes.Color)
+            if (GameModeStateManager.Instance.currentPracticeMode == PracticeMode.Color)
             {
                 practiceContentMenu.SwitchToColorSection();
             }

@@ -608,7 +608,7 @@ public class Shape : DraggableObject
                             AudioDispatcher.Instance.DispatchShapeAndColorAudio(shape, color);
                             break;
                         case GameModes.Practice:
-                            if (GameModeStateManager.Instance.currentPracticeMode == PracticeModes.Colors){
+                            if (GameModeStateManager.Instance.currentPracticeMode == PracticeMode.Color){
                                 AccountManager.Instance.CurrentKid.state.IncrementColorMastery(color);
                                 AudioDispatcher.Instance.DispatchColorAudio(color);
                             } else {

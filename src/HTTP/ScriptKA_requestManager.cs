@@ -15,7 +15,6 @@ using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
 
-using SimpleJSON;
 using System.Security.Cryptography;
 
 using HTTP;

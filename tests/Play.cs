@@ -1,0 +1,115 @@
+/*
+ * Test harness: the data folder is a fresh temporary folder, set before any game class is touched
+ * (ConstantPath reads it once) and emptied before each launch; the account server stand-in runs
+ * in-process on a free loopback port; the game runs through the Player's scenes and commands,
+ * one test at a time.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class Play
+    {
+        public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+        public static Server.AccountServer Server;
+
+        [ModuleInitializer]
+        internal static void Init()
+        {
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Environment.SetEnvironmentVariable("SERVER_HOST", "http://127.0.0.1:" + port);
+            Server = new Server.AccountServer("http://127.0.0.1:" + port + "/");
+            Server.Start();
+            Player.Commands.RunFrames = Frames;
+        }
+
+        /// <summary>A new user's first launch: empty data folder, then the loading screen until the main menu.</summary>
+        public static void Launch()
+        {
+            Host.Reset();
+            if (Directory.Exists(DataPath))
+            {
+                Directory.Delete(DataPath, true);
+            }
+            Directory.CreateDirectory(DataPath);
+            Relaunch();
+        }
+
+        /// <summary>The app started again on the same data folder.</summary>
+        public static void Relaunch()
+        {
+            Host.Reset();
+            ResetSingletons();
+            Player.Commands.NewOutput();
+            Player.Scenes.RegisterAll();
+            SceneManager.LoadScene("LoadingScreen");
+            RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 30);
+        }
+
+        /// <summary>Frames stepped faster than real time, slow enough that no request times out.</summary>
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                Player.Commands.Frame();
+                Thread.Sleep(2);
+            }
+        }
+
+        public static void Run(float seconds)
+        {
+            Frames((int)Math.Round(seconds / Host.FrameTime));
+        }
+
+        public static void RunUntil(Func<bool> done, float seconds)
+        {
+            for (float t = 0; !done(); t += Host.FrameTime)
+            {
+                Assert.True(t < seconds, "timed out; output:\n" + string.Join("\n", Host.Output.TakeLast(40)));
+                Frames(1);
+            }
+        }
+
+        /// <summary>A typed command, as in the Player; returns what it printed.</summary>
+        public static string Do(string command)
+        {
+            return Player.Commands.Execute(command);
+        }
+
+        public static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>The game's static singletons (the process outlives a launch, the app would not).</summary>
+        private static void ResetSingletons()
+        {
+            foreach (Type type in typeof(AccountManager).Assembly.GetTypes())
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly && field.FieldType == type)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
+        }
+    }
+}
