@@ -270,6 +270,8 @@ namespace UnityEngine
     public static class Time
     {
         internal static double now, unscaledNow, fixedNow, levelStart, fixedAccumulator;
+        // A scene loaded since the last frame: its level time starts with the next frame, as in Unity.
+        private static bool levelPending;
         internal static bool inFixedStep;
         static float m_deltaTime, m_unscaledDeltaTime;
 
@@ -292,11 +294,12 @@ namespace UnityEngine
             m_deltaTime = Host.FrameTime * timeScale;
             now += m_deltaTime;
             unscaledNow += m_unscaledDeltaTime;
+            if (levelPending) { levelStart = now; levelPending = false; }
         }
-        internal static void LevelLoaded() => levelStart = now;
+        internal static void LevelLoaded() { levelStart = now; levelPending = true; }
         internal static void ResetAll()
         {
-            now = unscaledNow = fixedNow = levelStart = fixedAccumulator = 0;
+            now = unscaledNow = fixedNow = levelStart = fixedAccumulator = 0; levelPending = false;
             frameCount = 0; m_deltaTime = m_unscaledDeltaTime = 0;
             timeScale = 1; fixedDeltaTime = 0.02f;
         }

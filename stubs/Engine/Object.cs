@@ -164,7 +164,8 @@ namespace UnityEngine
         static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
         // Objects inside the cloned hierarchy map to their clones; lists, arrays and [Serializable]
-        // plain classes are copied (their items remapped); everything else is shared.
+        // plain classes are copied (their items remapped), delegates on cloned components
+        // rebound; everything else is shared.
         static object Remap(object v, Dictionary<object, object> map, int depth)
         {
             if (v == null) return null;
@@ -172,6 +173,9 @@ namespace UnityEngine
             Type t = v.GetType();
             if (t.IsValueType || v is string || depth > 8) return v;
             if (map.TryGetValue(v, out object seen)) return seen;
+            // A listener on a component of the clone (a persistent listener in Unity) calls the clone's.
+            if (v is Delegate d && d.Target is Object target && map.TryGetValue(target, out object mapped))
+                return Delegate.CreateDelegate(t, mapped, d.Method);
             if (v is Array arr)
             {
                 var copy = (Array)arr.Clone();
