@@ -273,7 +273,7 @@ public class FileManager
         // negative count.
         if (samplecount < samples.Count - 1)
         {
-            int tmp = samplecount;
+            int tmp = samplecount + 1;
             tmp += NumberSamplesToPadd;
             if (tmp > samples.Count) tmp = samples.Count;
             samples.RemoveRange(tmp, samples.Count - tmp);

@@ -110,6 +110,8 @@ namespace Tests
                     }
                 }
             }
+            // The old RequestManager's reply parser, else every reply is parsed once per launch.
+            typeof(AsyncHttpRequest).GetField("eventCallbackParser", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
     }
 }

@@ -95,6 +95,7 @@ namespace UnityEngine
             Physics.ResetAll();
             Screen.width = 1920; Screen.height = 1080;
             PlayerPrefs.ResetCache();
+            AudioListener.volume = 1f;
             lock (Output) Output.Clear();
         }
     }
