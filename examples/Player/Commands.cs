@@ -212,7 +212,7 @@ namespace Player
                 Host.Press(data.position);
                 RunFrames(2);
                 Host.Release();
-                RunFrames(1);
+                RunFrames(2);
                 handled = true;
             }
             if (!handled)
@@ -270,8 +270,9 @@ namespace Player
                 Host.Move(Vector2.Lerp(start, end, i / 10f));
                 RunFrames(1);
             }
+            // The Ended frame, then one without the finger, where the game sees it lifted.
             Host.Release();
-            RunFrames(1);
+            RunFrames(2);
             said.AppendLine("dragged " + from + " to " + to);
         }
 

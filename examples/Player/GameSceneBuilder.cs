@@ -19,8 +19,7 @@ namespace Player
     {
         private const float CameraHeight = 14f;
         private const float FieldOfView = 40f;
-        private const int GroundLayer = 10;
-        private const int ShapeBoundsLayer = 13;
+        private const float SectionWidth = 1.3f;
 
         // The book's pages lie far off the play field, under their own camera.
         private static readonly Vector3 BookPosition = new Vector3(1000f, 0f, 0f);
@@ -53,7 +52,7 @@ namespace Player
             Set(manager.GetComponent<ShapeAndColorGameManager>(),
                 "mainCamera", mainCamera, "cameraLevelMovementTime", 3f, "allGroundInformations", GroundInformations(),
                 "blackboard169Mesh", MeshArt("Chalkboard169"), "helpArrowPrefab", arrow,
-                "raycastLayerMaskForSpawning", (LayerMask)(1 << GroundLayer),
+                "raycastLayerMaskForSpawning", (LayerMask)(1 << Scenes.GroundLayer),
                 "colorLevelList", Resources.Load<LevelList>("Levels/ColorLevels"),
                 "shapeLevelList", Resources.Load<LevelList>("Levels/ShapeLevels"),
                 "tunnelLevelList", Resources.Load<LevelList>("Levels/TunnelLevels"),
@@ -77,7 +76,7 @@ namespace Player
 
         private static Camera MainCamera()
         {
-            GameObject go = Go("Main Camera", null, typeof(Camera), typeof(BlurOptimized), typeof(BlurManager));
+            GameObject go = Go("MainCamera", null, typeof(Camera), typeof(AudioListener), typeof(BlurOptimized), typeof(BlurManager));
             go.tag = "MainCamera";
             go.transform.position = new Vector3(0f, CameraHeight, 0f);
             // Straight down; the screen's top is the ground's -x side, its right the +z side.
@@ -97,7 +96,7 @@ namespace Player
             root.transform.position = new Vector3(0f, y, 0f);
             GameObject ground = Go("Ground", root.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
             ground.tag = "Ground";
-            ground.layer = GroundLayer;
+            ground.layer = Scenes.GroundLayer;
             ground.GetComponent<MeshFilter>().mesh = MeshArt("Ground");
             ground.GetComponent<MeshRenderer>().materials = new[] { MaterialArt("Ground") };
             BoxCollider box = ground.GetComponent<BoxCollider>();
@@ -160,7 +159,7 @@ namespace Player
         {
             GameObject go = Prefab("Shape", typeof(Rigidbody), typeof(MeshCollider), typeof(AudioSource), typeof(Shape));
             go.tag = "Shape";
-            go.layer = 9;
+            go.layer = Scenes.ShapeCollisionLayer;
             Rigidbody body = go.GetComponent<Rigidbody>();
             body.constraints = RigidbodyConstraints.FreezeRotation;
             MeshCollider collider = go.GetComponent<MeshCollider>();
@@ -173,9 +172,11 @@ namespace Player
             mesh.GetComponent<MeshRenderer>().materials = new[] { MaterialArt("ShapeBase") };
             GameObject previous = Off(Part("PreviousMesh", go, Vector3.zero, typeof(MeshFilter), typeof(MeshRenderer)));
             previous.GetComponent<MeshRenderer>().materials = new[] { MaterialArt("ShapeBase") };
+            // The box Shape.SetShapeBoxBounds sizes: a trigger on a layer that meets nothing.
             GameObject bounds = Part("BoxBounds", go, Vector3.zero, typeof(BoxCollider));
-            bounds.layer = ShapeBoundsLayer;
+            bounds.layer = Scenes.ShapeBoundsLayer;
             bounds.GetComponent<BoxCollider>().isTrigger = true;
+            // Stars and hearts collide through these (their mesh collider becomes a trigger).
             GameObject star = Off(Part("StarColliders", go, Vector3.zero));
             GameObject heart = Off(Part("HeartColliders", go, Vector3.zero));
             for (int i = 0; i < 2; i++)
@@ -218,19 +219,21 @@ namespace Player
             go.tag = "Machine";
             BoxCollider box = go.GetComponent<BoxCollider>();
             box.isTrigger = true;
-            box.center = new Vector3(0f, 0.5f, 0f);
-            box.size = new Vector3(3f, 1f, 1f);
+            box.center = new Vector3(0f, 0.25f, 0f);
+            box.size = new Vector3(3f * SectionWidth, 0.5f, 1f);
 
             GameObject[] sections = new GameObject[3];
             for (int i = 0; i < 3; i++)
             {
-                sections[i] = Part("Section" + (i + 1), go, new Vector3(i - 1f, 0f, 0f), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider),
+                sections[i] = Part("Section" + (i + 1), go, new Vector3((i - 1f) * SectionWidth, 0f, 0f), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider),
                     color ? typeof(ColorMachineSection) : typeof(ShapeMachineTransformer));
                 sections[i].tag = "Machine";
                 sections[i].GetComponent<MeshRenderer>().materials = new[] { MaterialArt(color ? "ColorSection" : "ShapeSection") };
                 BoxCollider sectionBox = sections[i].GetComponent<BoxCollider>();
-                sectionBox.center = new Vector3(0f, 0.5f, 0f);
-                sectionBox.size = new Vector3(1f, 1f, 1f);
+                // Wider than a shape, so that a shape can touch the middle one alone; a little lower,
+                // so that a finger on a shape touching it picks the shape.
+                sectionBox.center = new Vector3(0f, 0.45f, 0f);
+                sectionBox.size = new Vector3(SectionWidth, 0.9f, 1f);
             }
             if (color)
             {
