@@ -53,16 +53,10 @@ public class Task {
     }
 
     /// <summary>
-    /// The path after the API root, query included ("/events", "/kids/42"). A task saved while
-    /// another server host was set still gives its path after "/api".
+    /// The path after the API root, query included ("/events", "/kids/42").
     /// </summary>
     public string GetUrlSuffix() {
-        if (url.StartsWith(ConstantRequest.URL_API)) {
-            return url.Substring(ConstantRequest.URL_API.Length);
-        }
-
-        string path = new Uri(url).PathAndQuery;
-        return path.StartsWith("/api") ? path.Substring("/api".Length) : path;
+        return url.Substring(ConstantRequest.URL_API.Length);
     }
 
     public byte[] Param() {

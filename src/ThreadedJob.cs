@@ -1,9 +1,10 @@
 /*
  * Runs Execute away from the frame, on a worker thread, then JobFinished back on the frame loop
- * (the start of the next frame after Execute ends), since it touches game objects. A job that
- * fails in Execute logs the error on the frame and does not finish.
+ * (through the main thread's synchronization context, as Unity's), since it touches game objects.
+ * A job that fails in Execute logs the error on the frame and does not finish.
  */
 using System;
+using System.Threading;
 using UnityEngine;
 
 public class ThreadedJob {
@@ -11,21 +12,20 @@ public class ThreadedJob {
     public Action JobFinished;
 
     public void Start() {
-        System.Threading.Tasks.Task.Run(new Action(Run));
-    }
+        SynchronizationContext frame = SynchronizationContext.Current;
+        System.Threading.Tasks.Task.Run(delegate {
+            try {
+                if (Execute != null)
+                    Execute();
+            } catch (Exception exception) {
+                frame.Post(delegate { Debug.LogError("ThreadedJob : " + exception); }, null);
+                return;
+            }
 
-    private void Run() {
-        try {
-            if (Execute != null)
-                Execute();
-        } catch (Exception exception) {
-            Host.Post(delegate { Debug.LogError("ThreadedJob : " + exception); });
-            return;
-        }
-
-        Host.Post(delegate {
-            if (JobFinished != null)
-                JobFinished();
+            frame.Post(delegate {
+                if (JobFinished != null)
+                    JobFinished();
+            }, null);
         });
     }
 }

@@ -25,6 +25,11 @@ namespace UnityEngine
         internal static void LogException(Exception e) => Print(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 
         public static void Post(Action action) => posted.Enqueue(action);
+        private static readonly FrameContext frameContext = new FrameContext();
+        private sealed class FrameContext : System.Threading.SynchronizationContext
+        {
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => Host.Post(() => d(state));
+        }
         public static void Press(Vector2 screenPixels) => Input.HostPress(screenPixels);
         public static void Move(Vector2 screenPixels) => Input.HostMove(screenPixels);
         public static void Release() => Input.HostRelease();
@@ -50,6 +55,8 @@ namespace UnityEngine
         public static void Frame()
         {
             World.inFrame = true;
+            // As Unity's main thread: work posted to its synchronization context runs on the frame loop.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(frameContext);
             try
             {
                 Time.BeginFrame();
