@@ -35,6 +35,29 @@ public class ContentMenuLoginAndKids : AbstractSpecificContentMenu
         }
     }
 
+    private void Update()
+    {
+        // A fetch (alone or ending a chain) replaces the account's kids with new objects: the
+        // list's items are pointed at them, so a later select, edit or delete changes a kid that
+        // is saved and sent.
+        if (!AccountManager.Instance.kidsUpdated)
+        {
+            return;
+        }
+
+        AccountManager.Instance.kidsUpdated = false;
+        KidManagement kidManagement = this.panKids.GetComponent<KidManagement>();
+        foreach (KidNameItem item in this.panKids.GetComponentsInChildren<KidNameItem>(true))
+        {
+            KidData old = item.Kid;
+            KidData kid = AccountManager.Instance.ListKids(true).Find(k => KidData.hasValidID(old) ? k.id == old.id : k.firstname == old.firstname);
+            if (kid != null)
+            {
+                item.Initialize(kid, kidManagement);
+            }
+        }
+    }
+
     private void Refresh()
     {
         bool isConnected = AccountManager.Instance.IsConnected();
