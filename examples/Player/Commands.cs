@@ -394,8 +394,32 @@ namespace Player
             GameObject go = Usable(path, said);
             if (go != null)
             {
+                int first = said.Length;
                 ShowTree(go, path.Trim('/'), 0, said);
+                said.Insert(said.ToString().IndexOf('\n', first) + 1, "  = " + Look(go) + Environment.NewLine);
             }
+        }
+
+        /// <summary>The one object asked about, as an eye would see it: where it is, its box, its sorting, its alpha.</summary>
+        private static string Look(GameObject go)
+        {
+            string look = "at " + Short(go.transform.position);
+            BoxCollider box = go.GetComponent<BoxCollider>();
+            if (box != null)
+            {
+                look += ", box " + Short(box.size) + " around " + Short(box.center);
+            }
+            Renderer renderer = go.GetComponent<Renderer>();
+            if (renderer != null)
+            {
+                look += ", sorting " + renderer.sortingLayerName + " " + renderer.sortingOrder;
+            }
+            Graphic graphic = go.GetComponent<Graphic>();
+            if (graphic != null)
+            {
+                look += ", alpha " + Short(graphic.color.a) + (graphic.enabled ? "" : " (hidden)");
+            }
+            return look;
         }
 
         private static void ShowTree(GameObject go, string name, int depth, StringBuilder said)
@@ -423,6 +447,25 @@ namespace Player
             if (text != null && !string.IsNullOrEmpty(text.text))
             {
                 d.Append(" \"").Append(text.text.Replace("\n", "\\n").Replace("\r", "")).Append('"');
+            }
+            // What an eye would notice: the picture shown, and overlay UI shrunk to nothing or moved off the screen.
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.sprite != null)
+            {
+                d.Append(" [image ").Append(string.IsNullOrEmpty(image.sprite.name) ? image.sprite.rect.width + "x" + image.sprite.rect.height : image.sprite.name).Append(']');
+            }
+            Canvas canvas = go.GetComponentInParent<Canvas>();
+            if (go.GetComponent<RectTransform>() != null && canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay && go.GetComponent<Canvas>() == null)
+            {
+                Vector3 p = go.transform.position;
+                if (go.transform.localScale == Vector3.zero)
+                {
+                    d.Append(" (scale 0)");
+                }
+                else if (p.x < 0f || p.y < 0f || p.x > Screen.width || p.y > Screen.height)
+                {
+                    d.Append(" (off screen)");
+                }
             }
             Button button = go.GetComponent<Button>();
             if (button != null)

@@ -41,12 +41,16 @@ namespace Player
             float halfWidth = halfHeight * Screen.width / Screen.height;
             GameObject groundOne = Ground("GroundOne", 0f, halfHeight, halfWidth);
             GameObject groundTwo = Ground("GroundTwo", -18f, halfHeight, halfWidth);
+            // A conveyor belt beyond the top wall, off the play field, pushing on any shape that reaches it.
+            BoxCollider belt = Part("ConveyorBelt", groundOne.transform.parent.gameObject, new Vector3(-halfHeight - 2f, 0.5f, 0f), typeof(BoxCollider), typeof(ConveyorBelt)).GetComponent<BoxCollider>();
+            belt.isTrigger = true;
+            belt.size = new Vector3(2f, 1f, 2f * halfWidth);
 
             MultiTouchInputManager input = Go("TouchInput", null, typeof(MultiTouchInputManager)).GetComponent<MultiTouchInputManager>();
             input.support3DColliders = true;
             input.perspectiveTouchPlane = groundOne;
 
-            GameObject manager = Go("GameManager", null, typeof(ShapeFactory), typeof(GameObjectGrid), typeof(PracticeModeManager),
+            GameObject manager = Go("GameManager", null, typeof(ShapeFactory), typeof(GameObjectGrid), typeof(PoolingManager), typeof(PracticeModeManager),
                 typeof(RewardBookManager), typeof(MachineTutorialManager), typeof(ShapeAndColorGameManager));
             GameObject arrow = HelpArrow();
             Set(manager.GetComponent<ShapeAndColorGameManager>(),
@@ -71,21 +75,19 @@ namespace Player
                 "shapeMachineSymbols", Sprites(shapes, "Symbol"), "shapeMachineSymbolsLit", Sprites(shapes, "SymbolLit"));
 
             RewardBook(manager.GetComponent<RewardBookManager>(), mainCamera, input);
-            Interface(mainCamera.GetComponent<BlurManager>());
+            Interface(mainCamera.GetComponent<BlurOptimized>());
         }
 
         private static Camera MainCamera()
         {
-            GameObject go = Go("MainCamera", null, typeof(Camera), typeof(AudioListener), typeof(BlurOptimized), typeof(BlurManager));
+            GameObject go = Go("MainCamera", null, typeof(Camera), typeof(AudioListener), typeof(BlurOptimized));
             go.tag = "MainCamera";
             go.transform.position = new Vector3(0f, CameraHeight, 0f);
             // Straight down; the screen's top is the ground's -x side, its right the +z side.
             go.transform.eulerAngles = new Vector3(90f, 270f, 0f);
             Camera camera = go.GetComponent<Camera>();
             camera.fieldOfView = FieldOfView;
-            BlurOptimized blur = go.GetComponent<BlurOptimized>();
-            blur.enabled = false;
-            Set(go.GetComponent<BlurManager>(), "blurComponents", new[] { blur });
+            go.GetComponent<BlurOptimized>().enabled = false;
             return camera;
         }
 
@@ -259,9 +261,10 @@ namespace Player
                 }
                 Set(go.GetComponent<ShapeMachine>(), "transformationSections", transformers);
             }
-            // The letters standing on the machine, which play a sound when they land.
-            Part("Letters", go, new Vector3(0f, 1f, 0f), typeof(Animator), typeof(FallingLetterSounds))
-                .GetComponent<FallingLetterSounds>().letterToFloorCollisionSounds = ClipList("LetterToFloor", 3);
+            // The letters standing on the machine: their entry clip drops them, and they sound as they land.
+            GameObject letters = Part("Letters", go, new Vector3(0f, 1f, 0f), typeof(Animator), typeof(FallingLetterSounds));
+            letters.GetComponent<FallingLetterSounds>().letterToFloorCollisionSounds = ClipList("LetterToFloor", 3);
+            Events(letters.GetComponent<Animator>(), "", "PlayCollisionSound", 0.5f);
             return go;
         }
 
@@ -300,7 +303,9 @@ namespace Player
             book.transform.position = BookPosition;
             Set(book.GetComponent<PenguinSoundEffects>(), "_penguinSoundEffects", sounds);
             Events(book.GetComponent<Animator>(), "Open Book", "OpenBook", 0.1f, "Close Book", "CloseBook", 0.1f);
-            GameObject indicator = Part("PressIndicator", book, new Vector3(0f, 0.5f, -3f), typeof(SpriteRenderer));
+            GameObject indicator = Part("PressIndicator", book, new Vector3(0f, 0.5f, -3f), typeof(SpriteRenderer), typeof(SetFrontLayer));
+            indicator.GetComponent<SetFrontLayer>().onFrontLayer = true;
+            Toys(book, bookCamera);
 
             // Slide: the sliding penguin, once tapped, slides into the sleeping one, which falls in the water.
             SlideMinigameController slide = (SlideMinigameController)Minigame("SlideMinigame", book, typeof(SlideMinigameController));
@@ -327,8 +332,10 @@ namespace Player
                 feeding.allFish[i] = fish.GetComponent<FeedingFish>();
                 feeding.allFish[i].forceCamera = bookCamera;
                 feeding.allFishInitialTransform[i] = Part("FishStart" + (i + 1), feeding.gameObject, fishPosition).transform;
-                Part("FishShadow" + (i + 1), feeding.gameObject, fishPosition, typeof(SpriteRenderer), typeof(FollowFish))
-                    .GetComponent<FollowFish>().Followed = fish.transform;
+                GameObject shadow = Part("FishShadow" + (i + 1), feeding.gameObject, fishPosition, typeof(SpriteRenderer), typeof(FollowFish), typeof(SetSortingLayerAndOrder));
+                shadow.GetComponent<FollowFish>().Followed = fish.transform;
+                // Drawn under the fish.
+                Set(shadow.GetComponent<SetSortingLayerAndOrder>(), "sortingLayerName", "Default", "sortingOrder", -1);
             }
             feeding.penguinOne = penguins[0];
             feeding.penguinTwo = penguins[1];
@@ -358,6 +365,27 @@ namespace Player
                 "evangelionEndingButWithPenguins", final, "firstMinigamePressIndicator", indicator);
         }
 
+        /// <summary>
+        /// Toys at the page's edges, on every page: a bell that rings when tapped, an ice cube that follows the finger,
+        /// a ball that hops when tapped and is flung when dragged, a puck pushed along the page. The page is the ball's floor.
+        /// </summary>
+        private static void Toys(GameObject book, Camera bookCamera)
+        {
+            BoxCollider page = book.AddComponent<BoxCollider>();
+            page.center = new Vector3(0f, -1.5f, 0f);
+            page.size = new Vector3(20f, 1f, 12f);
+            // The ice cube follows the finger in the plane z = 0 (its script drags in x and y, a flat scene's plane).
+            Type[] scripts = { typeof(MultiTouchButtonPlayAudio), typeof(MultiTouchPhysic3DDragableObject), typeof(MultiTouchDragableObject), typeof(MultiTouchPhysic2DDragableObject) };
+            string[] names = { "Bell", "Ball", "IceCube", "Puck" };
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject toy = Part(names[i], book, new Vector3(i % 2 == 0 ? -8f : 8f, 0f, i < 2 ? 4f : 0f), typeof(BoxCollider), scripts[i]);
+                toy.GetComponent<MultiTouchObject>().forceCamera = bookCamera;
+            }
+            book.GetComponentInChildren<MultiTouchButtonPlayAudio>().tabClips = Clips("Bell", 2);
+            book.GetComponentInChildren<Rigidbody2D>().gravityScale = 0f;
+        }
+
         /// <summary>A minigame page: its controller with its music, water ambiance, the sounds it switches on and its start button.</summary>
         private static AbstractMinigameController Minigame(string name, GameObject book, Type controllerType, params Type[] more)
         {
@@ -366,7 +394,9 @@ namespace Player
             more.CopyTo(types, 1);
             types[types.Length - 1] = controllerType;
             GameObject go = Part(name, book, Vector3.zero, types);
+            // The page's music plays as long as the page is open, until the book's close fades it out.
             go.GetComponent<AudioSource>().clip = Clip(name + "Music");
+            go.GetComponent<AudioSource>().loop = true;
             AudioSource ambiance = Part("WaterAmbiance", go, Vector3.zero, typeof(AudioSource)).GetComponent<AudioSource>();
             ambiance.clip = Clip("WaterAmbiance");
             ambiance.loop = true;
@@ -408,7 +438,7 @@ namespace Player
         }
 
         /// <summary>The in-game interface: home button, level text, the paywall with its grown-up gate, and the wait-for-purchase panel.</summary>
-        private static void Interface(BlurManager blur)
+        private static void Interface(BlurOptimized blur)
         {
             GameObject canvas = Ui("Canvas", null, 960f, 540f, 1920f, 1080f, typeof(Canvas), typeof(GameSceneInterfaceManager));
             canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
@@ -418,7 +448,6 @@ namespace Player
             ButtonUi("HomeButton", root, ui.LeaveToMainMenu, null, -860f, 440f, 150f, 150f);
             Label("LevelLabel", root, "level", -200f, 480f);
             ui.levelText = Label("LevelText", root, null, 0f, 480f);
-            ui.blurManager = blur;
 
             GameObject wait = Off(Ui("WaitForPurchase", root, 0f, 0f, 1000f, 400f, typeof(Image)));
             ui.waitForPurchasePanel = wait;
@@ -429,7 +458,8 @@ namespace Player
             ui.payWallPanel = payWall;
             InAppPurchasePopup popup = payWall.AddComponent<InAppPurchasePopup>();
             Label("Title", payWall.transform, "iapTitle", 0f, 350f, 1200f, 100f);
-            Set(popup, "animator", payWall.GetComponent<Animator>(), "blurManager", blur,
+            ui.blurManager = PopupClips(payWall, blur);
+            Set(popup, "animator", payWall.GetComponent<Animator>(), "blurManager", ui.blurManager,
                 "priceText", Label("Price", payWall.transform, null, 0f, 0f),
                 "badConnectionMessage", Label("BadConnection", payWall.transform, "iapBadConnection", 0f, 150f, 1200f, 100f).gameObject,
                 "IAPMessage", Label("IAPMessage", payWall.transform, "iapMessage", 0f, 150f, 1200f, 100f).gameObject,
@@ -439,8 +469,6 @@ namespace Player
             ButtonUi("Close", payWall.transform, popup.CloseButton, "close", 850f, 450f, 100f, 100f).onClick.AddListener(popup.PlayClickSound);
             ButtonUi("Restart", payWall.transform, ui.PayWallRestartButton, "paywallRestart", -600f, -400f, 300f, 100f);
             ButtonUi("Menu", payWall.transform, ui.LeaveToMainMenu, "paywallMenu", 600f, -400f, 300f, 100f);
-            // The closing clip ends by putting the popup away.
-            Events(payWall.GetComponent<Animator>(), "IsOpen=false", "Reset", 0.5f);
         }
 
         /// <summary>A child object at a local position with these components.</summary>

@@ -27,9 +27,9 @@ namespace Player
             camera.GetComponent<BlurOptimized>().enabled = false;
             Go("EventSystem", null, typeof(EventSystem));
 
-            GameObject menu = Go("Menu", null, typeof(MainMenuController), typeof(MainMenuInterface), typeof(SubscriptionButtonDisabler), typeof(BlurManager));
+            GameObject menu = Go("Menu", null, typeof(MainMenuController), typeof(MainMenuInterface), typeof(SubscriptionButtonDisabler));
             MainMenuInterface mainInterface = menu.GetComponent<MainMenuInterface>();
-            BlurManager blur = Set(menu.GetComponent<BlurManager>(), "blurComponents", new BlurOptimized[] { camera.GetComponent<BlurOptimized>() });
+            BlurOptimized blur = camera.GetComponent<BlurOptimized>();
 
             GameObject canvasGo = Ui("Canvas", null, 960f, 540f, 1920f, 1080f, typeof(Canvas));
             canvasGo.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
@@ -53,10 +53,11 @@ namespace Player
             CurrentKidWidget kidWidget = KidWidget(home, equation, kidNameEditor, dashboard);
             LanguageFlag(home);
             MoreAppsIcon(home, equation);
+            Scenery(home);
             UISlide purchaseValidated = Slide(Ui("PurchaseValidated", home, 0f, -250f, 800f, 150f, typeof(Image)), 0f, -2f, true);
             Label("Text", purchaseValidated.transform, "purchaseValidated", 0f, 0f, 800f, 150f);
-            GameObject restored = Fade(Ui("RestoreMessage", home, 0f, 300f, 800f, 150f, typeof(Image)), true);
-            restored.AddComponent<RestorePurchaseFeedbackMessage>();
+            // The message's Start (its observer) runs before the fade's, which puts it away.
+            GameObject restored = Fade(Ui("RestoreMessage", home, 0f, 300f, 800f, 150f, typeof(Image), typeof(RestorePurchaseFeedbackMessage)), true);
             Label("Text", restored.transform, "restorePurchaseDone", 0f, 0f, 800f, 150f);
 
             // Dashboard
@@ -151,6 +152,25 @@ namespace Player
             return widget;
         }
 
+        /// <summary>
+        /// The home screen's scenery: an iceberg drifting in (gone when its drift ends), a spider that climbs its thread when tapped,
+        /// and the home screen fitted to a notched wide screen (ScaleOnIPhoneX; nothing to scale or swap).
+        /// </summary>
+        private static void Scenery(Transform home)
+        {
+            GameObject iceberg = Ui("Iceberg", home, -1000f, -300f, 400f, 200f, typeof(Image), typeof(IcebergMovement), typeof(DestroyAfterDelay));
+            iceberg.transform.SetAsFirstSibling();
+            iceberg.GetComponent<DestroyAfterDelay>().delay = 10f;
+            UIImageFade thread = Ui("Thread", home, -880f, 350f, 10f, 300f, typeof(Image), typeof(UIImageFade)).GetComponent<UIImageFade>();
+            thread.closedAtStart = true;
+            GameObject go = Ui("Spider", home, -880f, 100f, 120f, 120f, typeof(Image), typeof(AudioSource), typeof(SpiderScript), typeof(Button));
+            SpiderScript spider = Set(go.GetComponent<SpiderScript>(), "_slideUpClip", Clip("SpiderUp"), "_slideDownClip", Clip("SpiderDown"));
+            go.GetComponent<Button>().onClick.AddListener(spider.MoveUp);
+            go.GetComponent<Button>().onClick.AddListener(delegate () { thread.FadeIn(0.25f); });
+            GameObject[] none = new GameObject[0];
+            Set(home.gameObject.AddComponent<ScaleOnIPhoneX>(), "m_scaleFactors", new Vector3[0], "m_objectsToScale", none, "m_objectToDisable", none, "m_objectToEnable", none);
+        }
+
         private static void LanguageFlag(Transform home)
         {
             GameObject go = Ui("LanguageButton", home, 850f, -440f, 120f, 120f, typeof(Image), typeof(Button));
@@ -188,14 +208,12 @@ namespace Player
             return editor;
         }
 
-        private static GameObject PurchasePopup(Transform canvas, AgeVerification gate, BlurManager blur)
+        private static GameObject PurchasePopup(Transform canvas, AgeVerification gate, BlurOptimized blur)
         {
             GameObject go = Off(Ui("InAppPurchasePopup", canvas, 0f, 0f, 1920f, 1080f, typeof(Canvas), typeof(Image), typeof(Animator)));
             InAppPurchasePopup popup = go.AddComponent<InAppPurchasePopup>();
-            // The close clip ends by putting the popup away.
-            go.GetComponent<Animator>().AddClipEvent("IsOpen=false", "Reset", 0.5f);
             Label("Title", go.transform, "iapTitle", 0f, 350f, 1200f, 100f);
-            Set(popup, "animator", go.GetComponent<Animator>(), "blurManager", blur,
+            Set(popup, "animator", go.GetComponent<Animator>(), "blurManager", PopupClips(go, blur),
                 "priceText", Label("Price", go.transform, null, 0f, 0f),
                 "badConnectionMessage", Label("BadConnection", go.transform, "iapBadConnection", 0f, 150f, 1200f, 100f).gameObject,
                 "IAPMessage", Label("IAPMessage", go.transform, "iapMessage", 0f, 150f, 1200f, 100f).gameObject,
@@ -211,7 +229,8 @@ namespace Player
 
         private static ContentMenuMain DashboardMain(DashboardController dashboard, ContentMenuLoginAndKids loginAndKids, AbstractContentMenu[] menus)
         {
-            GameObject go = Off(Ui("MainMenu", dashboard.transform, 0f, 0f, 1920f, 1080f, typeof(Image)));
+            // Active at load, as the panels below close themselves only during the scene's first frame.
+            GameObject go = Ui("MainMenu", dashboard.transform, 0f, 0f, 1920f, 1080f);
             ContentMenuMain main = go.AddComponent<ContentMenuMain>();
             UnityEngine.Events.UnityAction toLogin = delegate () { dashboard.SetCurrentMenu(loginAndKids); };
 
@@ -259,7 +278,7 @@ namespace Player
             Set(main, "panTop", top, "panBottom", bottom, "panWhyLoginPopup", whyLogin, "panOnline", online, "panOffline", offline,
                 "lblEmailConnected", email, "lblCurrentKid", kid, "btnSwitchKid", switchKid, "btnAddKid", addKid,
                 "contentMenuLoginAndKids", loginAndKids, "rateUsPopup", RateUs(go.transform, main),
-                "appleBallons", Off(Ballons("AppleBallons", go.transform)), "androidBallons", Ballons("AndroidBallons", go.transform),
+                "appleBallons", Set(Ballons("AppleBallons", go.transform).AddComponent<DisableForPlatform>(), "disableIfAndroid", true).gameObject, "androidBallons", Ballons("AndroidBallons", go.transform),
                 "androidFingerprintBallons", Off(Ballons("AndroidFingerprintBallons", go.transform)),
                 "bottomPanelNormal", normal, "bottomPanelFingerprint", fingerprint);
             return main;

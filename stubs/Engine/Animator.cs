@@ -1,6 +1,7 @@
 // Stand-in for Unity's Animator and AnimationEvent: no clips are played; the parameters and states set
 // are kept. The host may give an animator events that stand for its clips' animation events
-// (AddClipEvent): after the trigger is set, the method is sent to its object after the delay.
+// (AddClipEvent): after the trigger is set, the method is sent to its object after the delay; the
+// empty trigger stands for the entry state's clip, which starts each time the animator is enabled.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -26,7 +27,7 @@ namespace UnityEngine
         public string state;
 
         /// <summary>Host-side: after SetTrigger(trigger), method is sent (SendMessage) to this object after delay seconds.
-        /// A trigger written "Name=true" or "Name=false" stands for SetBool(Name) changing to that value.</summary>
+        /// A trigger written "Name=true" or "Name=false" stands for SetBool(Name) changing to that value; "" for the entry state.</summary>
         public void AddClipEvent(string trigger, string method, float delay)
         {
             clipEvents.Add(new KeyValuePair<string, KeyValuePair<string, float>>(trigger, new KeyValuePair<string, float>(method, delay)));
@@ -51,6 +52,8 @@ namespace UnityEngine
                 StartClip(name + "=" + (value ? "true" : "false"));
             }
         }
+
+        internal override void EngineEnable() { StartClip(""); }
 
         private void StartClip(string key)
         {
