@@ -58,6 +58,8 @@ namespace Tests
             ResetSingletons();
             Player.Commands.NewOutput();
             Player.Scenes.RegisterAll();
+            // The same layouts on every run.
+            UnityEngine.Random.InitState(1);
             SceneManager.LoadScene("LoadingScreen");
             RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 30);
         }
