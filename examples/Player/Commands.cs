@@ -454,6 +454,12 @@ namespace Player
             {
                 d.Append(" [image ").Append(string.IsNullOrEmpty(image.sprite.name) ? image.sprite.rect.width + "x" + image.sprite.rect.height : image.sprite.name).Append(']');
             }
+            // A sprite in the world, e.g. a shape machine section's symbol (lit or not).
+            SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+            if (sprite != null && sprite.sprite != null)
+            {
+                d.Append(" [sprite ").Append(sprite.sprite.name).Append(']');
+            }
             Canvas canvas = go.GetComponentInParent<Canvas>();
             if (go.GetComponent<RectTransform>() != null && canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay && go.GetComponent<Canvas>() == null)
             {

@@ -232,10 +232,11 @@ namespace Player
                 sections[i].tag = "Machine";
                 sections[i].GetComponent<MeshRenderer>().materials = new[] { MaterialArt(color ? "ColorSection" : "ShapeSection") };
                 BoxCollider sectionBox = sections[i].GetComponent<BoxCollider>();
-                // Wider than a shape, so that a shape can touch the middle one alone; a little lower,
-                // so that a finger on a shape touching it picks the shape.
+                // Narrower than a shape and 0.6 apart, so that a shape pushed in anywhere within the 0.4 a drag
+                // stops short of its finger touches that section alone, and one pushed between two touches both;
+                // a little lower, so that a finger on a shape touching it picks the shape.
                 sectionBox.center = new Vector3(0f, 0.45f, 0f);
-                sectionBox.size = new Vector3(SectionWidth, 0.9f, 1f);
+                sectionBox.size = new Vector3(SectionWidth - 0.6f, 0.9f, 1f);
             }
             if (color)
             {

@@ -1,0 +1,220 @@
+/*
+ * Playing a level: each shape dragged into the hole of its shape and colour with the typed commands,
+ * the next level, the saved level and mastery, wrong drops, each mode's mastery, the last level,
+ * moving, exploding, fake and random shapes. The finger's helpers (Swipe, Route, Lift) are in MachineTests.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.MachineTests;
+
+namespace Tests
+{
+    public class LevelTests
+    {
+        [Fact]
+        public void DraggingEachShapeIntoItsHoleOpensTheNextLevelSavedInTheDataFile()
+        {
+            Play.Launch();
+            Play.Do("tap Canvas/Home/ColorsButton");
+            Play.Run(2);
+            string show = Play.Do("show");
+            Assert.Contains("Shape(Clone) {Shape: shape=Circle, color=Red", show);
+            Assert.Contains("  Hole(Clone) {ObjectiveHole: shape=Circle, color=Red}", show);
+            Assert.Contains("Sound en_color_red", Play.Do("drag Shape(Clone) GroundOne/Hole(Clone)") + Play.Do("wait 0.5"));
+            ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
+            Play.RunUntil(() => game.currentLevel == 1, 5);
+            Play.Run(1);
+            Assert.Equal(new[] { "Circle Blue", "Circle Yellow" }, Holes().Select(h => h.shape + " " + h.color).OrderBy(n => n));
+            Assert.Equal(new[] { "Circle Blue", "Circle Yellow" }, Shapes().Select(s => s.shape + " " + s.color).OrderBy(n => n));
+            XElement saved = Saved();
+            Assert.Equal("1", saved.Element("colorModeState").Element("currentLevel").Value);
+            Assert.Equal("1", saved.Elements("ColorMasteryTracker").ElementAt((int)ShapeColor.Red).Value);
+
+            Play.Relaunch();
+            Play.Do("tap Canvas/Home/ColorsButton");
+            Play.Run(2);
+            Assert.Equal(1, ShapeAndColorGameManager.Instance.currentLevel);
+            Assert.Equal(2, Holes().Count);
+        }
+
+        [Fact]
+        public void WrongColourRespawnsTheShapeAnotherShapesHoleLeavesItAndTunnelCountsShapeAndColour()
+        {
+            Enter(GameModes.Tunnel, 3, true); // Oval Purple, Rectangle Red, Oval Blue without a hole
+            Assert.Equal(3, Shapes().Count);
+            Assert.Equal(2, Holes().Count);
+            KidState kid = AccountManager.Instance.CurrentKid.state;
+            Shape blue = Shapes().Single(s => s.color == ShapeColor.Blue), rectangle = Shapes().Single(s => s.shape == ShapeType.Rectangle);
+            ObjectiveHole oval = Holes().Single(h => h.shape == ShapeType.Oval);
+            Vector3 start = blue.transform.position;
+            Drag(blue, oval);
+            Play.Run(0.6f);
+            Assert.True(blue.transform.position.y > start.y + 5f); // through the hole and back from above
+            Play.RunUntil(() => blue.OnGround, 5);
+            Assert.Equal(new Vector2(start.x, start.z), new Vector2(blue.transform.position.x, blue.transform.position.z));
+
+            Swipe(rectangle, oval.transform.position);
+            Lift();
+            Play.Run(1);
+            Assert.True(rectangle.OnGround && Distance(oval.transform.position, rectangle.transform.position, oval.transform.position) < 1f);
+            Assert.False(oval.holeCompleted);
+            Assert.Equal(0, kid.GetColorMastery(ShapeColor.Blue) + kid.GetShapeMastery(ShapeType.Oval) + kid.GetShapeMastery(ShapeType.Rectangle));
+
+            string said = Drag(rectangle, Holes().Single(h => h.shape == ShapeType.Rectangle)) + Play.Do("wait 1");
+            Assert.Equal((1, 1), (kid.GetColorMastery(ShapeColor.Red), kid.GetShapeMastery(ShapeType.Rectangle)));
+            Assert.Contains("Sound en_color_red", said);
+            Assert.Contains("Sound en_shape_rectangle", said);
+        }
+
+        [Fact]
+        public void ColorsCountsTheColourShapesTheShapeAndHomeSavesAndReturns()
+        {
+            Enter(GameModes.Colors, 0);
+            Solve();
+            KidState kid = AccountManager.Instance.CurrentKid.state;
+            Assert.Equal((1, 0), (kid.GetColorMastery(ShapeColor.Red), kid.GetShapeMastery(ShapeType.Circle)));
+            Play.Do("tap Canvas/HomeButton");
+            Play.Run(1);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal("1", Saved().Element("colorModeState").Element("currentLevel").Value);
+
+            Play.Do("tap Canvas/Home/ShapesButton");
+            Play.Run(2);
+            ShapeColor color = Shapes().Single().color;
+            Solve();
+            Assert.Equal(1, kid.GetShapeMastery(ShapeType.Circle));
+            Assert.Equal(color == ShapeColor.Red ? 1 : 0, kid.GetColorMastery(color));
+        }
+
+        [Fact]
+        public void LeavingOnTheLastLevelStartsTheModeAgainFromTheFirst()
+        {
+            Enter(GameModes.Colors, 12, true); // a white circle and two of four random hearts
+            Assert.Equal(3, Holes().Count);
+            Solve();
+            Assert.Equal(13, AccountManager.Instance.CurrentKid.state.GetCurrentLevel(GameModes.Colors));
+            Play.Do("tap Canvas/HomeButton");
+            Play.Run(1);
+            Play.Do("tap Canvas/Home/ColorsButton");
+            Play.Run(2);
+            Assert.Equal(0, ShapeAndColorGameManager.Instance.currentLevel);
+            Assert.Equal("Circle Red", Holes().Select(h => h.shape + " " + h.color).Single());
+        }
+
+        [Fact]
+        public void MovingShapesMoveAndExplodingOnesExplodeOnTheGroundAndComeBack()
+        {
+            Enter(GameModes.Colors, 6); // two moving circles and a still one
+            Dictionary<Shape, Vector3> before = Shapes().ToDictionary(s => s, s => s.transform.position);
+            Play.Run(0.5f);
+            Assert.Equal(new[] { true, true, false }, before.OrderBy(p => p.Key.moving ? 0 : 1).Select(p => p.Key.transform.position != p.Value));
+
+            Enter(GameModes.Colors, 8); // the blue circle explodes
+            Shape circle = Shapes().Single(s => s.exploding);
+            Vector3 start = circle.transform.position;
+            Play.Run(GameLogicConstants.ShapeExplosionTime - 2.5f);
+            Assert.DoesNotContain(Host.Output, line => line.StartsWith("Sound Explosion"));
+            Play.Run(2f);
+            Assert.Contains(Host.Output, line => line.StartsWith("Sound Explosion"));
+            Assert.True(circle.transform.position.y > start.y + 5f);
+            Play.RunUntil(() => circle.OnGround, 5);
+            Assert.Equal(new Vector2(start.x, start.z), new Vector2(circle.transform.position.x, circle.transform.position.z));
+        }
+
+        private static XElement Saved()
+        {
+            return XDocument.Load(ConstantPath.PATH_USER_DATA).Root.Element("currentKid").Element("state");
+        }
+
+        /// <summary>A new user enters a mode at a saved level (books off), with the full version bought first if asked.</summary>
+        internal static void Enter(GameModes mode, int level, bool buy = false)
+        {
+            Play.Launch();
+            if (buy)
+            {
+                Buy();
+            }
+            AccountManager.Instance.user.levelsBetweenRewards = ContentMenuSettings.PENGUIN_FREQUENCY_MAX;
+            AccountManager.Instance.CurrentKid.state.InitGameStateModes();
+            AccountManager.Instance.CurrentKid.state.UpdateGameModeState(level, mode);
+            Play.Do("tap Canvas/Home/" + mode + "Button");
+            Play.Run(2);
+            Assert.Equal(level, ShapeAndColorGameManager.Instance.currentLevel);
+        }
+
+        /// <summary>The full version bought on the home screen, the store approving it for this test only.</summary>
+        private static void Buy()
+        {
+            Button tunnel = Player.Commands.Find("Canvas/Home/TunnelButton").GetComponent<Button>();
+            Assert.False(tunnel.interactable);
+            StoreStandIn.approvePurchases = true;
+            try
+            {
+                Play.Run(1);
+                Play.Do("tap Canvas/Home/BuyButton");
+                Play.Run(1);
+                AgeVerification gate = Play.Find<AgeVerification>();
+                foreach (char digit in (int.Parse(gate.txtNumber1.text) * int.Parse(gate.txtNumber2.text)).ToString(CultureInfo.InvariantCulture))
+                {
+                    Play.Do("tap Canvas/AgeVerification/Key" + digit);
+                }
+                Play.Do("tap Canvas/InAppPurchasePopup/Buy");
+                Play.Run(1);
+            }
+            finally
+            {
+                StoreStandIn.approvePurchases = false;
+            }
+            Assert.True(tunnel.interactable);
+        }
+
+        /// <summary>Plays the level to its end, each hole getting the shape of its shape and colour (again if it came back).</summary>
+        internal static void Solve()
+        {
+            ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
+            int level = game.currentLevel;
+            for (int i = 0; i < 12 && Holes().Any(h => !h.holeCompleted); i++)
+            {
+                ObjectiveHole hole = Holes().First(h => !h.holeCompleted);
+                Shape shape = Shapes().FirstOrDefault(s => s.shape == hole.shape && s.color == hole.color);
+                if (shape != null)
+                {
+                    Drag(shape, hole);
+                }
+                Play.Run(1);
+            }
+            Play.RunUntil(() => game.currentLevel != level, 5);
+            Play.Run(1);
+        }
+
+        /// <summary>The ground of the level being played: the upper one.</summary>
+        internal static GameObject Ground()
+        {
+            return new[] { "GroundOne", "GroundTwo" }.Select(Player.Commands.Find).OrderBy(g => -g.transform.position.y).First();
+        }
+
+        internal static List<ObjectiveHole> Holes()
+        {
+            return Ground().GetComponentsInChildren<ObjectiveHole>().ToList();
+        }
+
+        internal static List<Shape> Shapes()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Shape>().Where(s => s.OnGround && Mathf.Abs(s.transform.position.y - Ground().transform.position.y) < 2f).ToList();
+        }
+
+        /// <summary>Drags a shape onto a target, by a side when machines, shapes or holes of its shape in another colour are in the way.</summary>
+        internal static string Drag(Shape shape, Component target)
+        {
+            return Swipe(shape, Route(shape, target.transform.position, target.transform)) + Lift();
+        }
+    }
+}
