@@ -221,10 +221,7 @@ namespace Tests
         private static void Gate()
         {
             MenuEquation gate = Play.Find<MenuEquation>();
-            foreach (char digit in (int.Parse(gate.txtNumber1.text) * int.Parse(gate.txtNumber2.text)).ToString())
-            {
-                Tap("Canvas/MenuEquation/Popup/Key" + digit);
-            }
+            Play.Answer("Canvas/MenuEquation/Popup/Key", gate.txtNumber1, gate.txtNumber2);
             Play.Run(1.5f);
         }
 

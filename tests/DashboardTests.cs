@@ -27,11 +27,7 @@ namespace Tests
         private static void Answer(bool right)
         {
             MenuEquation gate = Play.Find<MenuEquation>();
-            int product = int.Parse(gate.txtNumber1.text) * int.Parse(gate.txtNumber2.text);
-            foreach (char digit in (right ? product : product + 1).ToString())
-            {
-                Play.Do("tap Canvas/MenuEquation/Popup/Key" + digit);
-            }
+            Play.Answer("Canvas/MenuEquation/Popup/Key", gate.txtNumber1, gate.txtNumber2, right ? 0 : 1);
         }
 
         private static void OpenDashboard()

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
@@ -162,10 +161,7 @@ namespace Tests
                 Play.Do("tap Canvas/Home/BuyButton");
                 Play.Run(1);
                 AgeVerification gate = Play.Find<AgeVerification>();
-                foreach (char digit in (int.Parse(gate.txtNumber1.text) * int.Parse(gate.txtNumber2.text)).ToString(CultureInfo.InvariantCulture))
-                {
-                    Play.Do("tap Canvas/AgeVerification/Key" + digit);
-                }
+                Play.Answer("Canvas/AgeVerification/Key", gate.txtNumber1, gate.txtNumber2);
                 Play.Do("tap Canvas/InAppPurchasePopup/Buy");
                 Play.Run(1);
             }

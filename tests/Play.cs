@@ -94,6 +94,15 @@ namespace Tests
             return Player.Commands.Execute(command);
         }
 
+        /// <summary>A grown-ups' gate answered on its keys ("…/Key"): the product of its two numbers, plus wrongBy.</summary>
+        public static void Answer(string keys, UnityEngine.UI.Text number1, UnityEngine.UI.Text number2, int wrongBy = 0)
+        {
+            foreach (char digit in (int.Parse(number1.text) * int.Parse(number2.text) + wrongBy).ToString())
+            {
+                Do("tap " + keys + digit);
+            }
+        }
+
         public static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectOfType<T>();

@@ -182,11 +182,7 @@ namespace Tests
         private static void Answer(string gate, bool right)
         {
             AgeVerification verification = Player.Commands.Find(gate).GetComponent<AgeVerification>();
-            int answer = int.Parse(verification.txtNumber1.text) * int.Parse(verification.txtNumber2.text) + (right ? 0 : 1);
-            foreach (char digit in answer.ToString())
-            {
-                Play.Do("tap " + gate + "/Key" + digit);
-            }
+            Play.Answer(gate + "/Key", verification.txtNumber1, verification.txtNumber2, right ? 0 : 1);
         }
 
         /// <summary>The path the Player's commands name the object by.</summary>

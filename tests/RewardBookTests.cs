@@ -229,16 +229,12 @@ namespace Tests
         /// <summary>A grown-ups' gate: the product of its two numbers on its keys.</summary>
         private static void Answer(string gate)
         {
-            int answer = Number(gate + "Number1") * Number(gate + "Number2");
-            foreach (char digit in answer.ToString())
-            {
-                Play.Do("tap " + gate + "Key" + digit);
-            }
+            Play.Answer(gate + "Key", Number(gate + "Number1"), Number(gate + "Number2"));
         }
 
-        private static int Number(string path)
+        private static Text Number(string path)
         {
-            return int.Parse(Player.Commands.Find(path).GetComponent<Text>().text);
+            return Player.Commands.Find(path).GetComponent<Text>();
         }
     }
 }

@@ -192,9 +192,7 @@ namespace Tests
 
             Play.Do("tap Canvas/Home/ParentsButton");
             MenuEquation gate = Play.Find<MenuEquation>();
-            string answer = (int.Parse(gate.txtNumber1.text) * int.Parse(gate.txtNumber2.text)).ToString();
-            Play.Do("tap Canvas/MenuEquation/Popup/Key" + answer[0]);
-            Play.Do("tap Canvas/MenuEquation/Popup/Key" + answer[1]);
+            Play.Answer("Canvas/MenuEquation/Popup/Key", gate.txtNumber1, gate.txtNumber2);
             Play.Run(2);
             Play.Do("tap Canvas/Dashboard/MainMenu/Bottom/Normal/SettingsButton");
             Play.Run(2);
