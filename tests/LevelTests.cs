@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -149,26 +148,12 @@ namespace Tests
             Assert.Equal(level, ShapeAndColorGameManager.Instance.currentLevel);
         }
 
-        /// <summary>The full version bought on the home screen, the store approving it for this test only.</summary>
+        /// <summary>The full version bought on the home screen; the Tunnel button follows it.</summary>
         private static void Buy()
         {
             Button tunnel = Player.Commands.Find("Canvas/Home/TunnelButton").GetComponent<Button>();
             Assert.False(tunnel.interactable);
-            StoreStandIn.approvePurchases = true;
-            try
-            {
-                Play.Run(1);
-                Play.Do("tap Canvas/Home/BuyButton");
-                Play.Run(1);
-                AgeVerification gate = Play.Find<AgeVerification>();
-                Play.Answer("Canvas/AgeVerification/Key", gate.txtNumber1, gate.txtNumber2);
-                Play.Do("tap Canvas/InAppPurchasePopup/Buy");
-                Play.Run(1);
-            }
-            finally
-            {
-                StoreStandIn.approvePurchases = false;
-            }
+            Play.Buy();
             Assert.True(tunnel.interactable);
         }
 

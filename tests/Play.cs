@@ -94,6 +94,26 @@ namespace Tests
             return Player.Commands.Execute(command);
         }
 
+        /// <summary>The full version bought on the home screen, the store approving it for this purchase only.</summary>
+        public static void Buy()
+        {
+            UnityEngine.Purchasing.StoreStandIn.approvePurchases = true;
+            try
+            {
+                Run(1); // the store answers
+                Do("tap Canvas/Home/BuyButton");
+                Run(1);
+                AgeVerification gate = Find<AgeVerification>();
+                Answer("Canvas/AgeVerification/Key", gate.txtNumber1, gate.txtNumber2);
+                Do("tap Canvas/InAppPurchasePopup/Buy");
+                Run(1);
+            }
+            finally
+            {
+                UnityEngine.Purchasing.StoreStandIn.approvePurchases = false;
+            }
+        }
+
         /// <summary>A grown-ups' gate answered on its keys ("…/Key"): the product of its two numbers, plus wrongBy.</summary>
         public static void Answer(string keys, UnityEngine.UI.Text number1, UnityEngine.UI.Text number2, int wrongBy = 0)
         {

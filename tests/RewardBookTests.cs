@@ -7,7 +7,6 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -206,23 +205,10 @@ namespace Tests
             return label;
         }
 
-        /// <summary>The full version bought from the home screen, the store approving it for this test only.</summary>
+        /// <summary>The full version bought from the home screen, and kept.</summary>
         private static void Buy()
         {
-            StoreStandIn.approvePurchases = true;
-            try
-            {
-                Play.Run(1); // the store answers
-                Play.Do("tap Canvas/Home/BuyButton");
-                Play.Run(1);
-                Answer("Canvas/AgeVerification/");
-                Play.Do("tap Canvas/InAppPurchasePopup/Buy");
-                Play.Run(1);
-            }
-            finally
-            {
-                StoreStandIn.approvePurchases = false;
-            }
+            Play.Buy();
             Assert.True(AccountManager.Instance.InApp());
         }
 
