@@ -254,6 +254,8 @@ namespace Tests
             Play.Launch();
             OpenDashboard();
             Open("SendFeedbackButton");
+            Assert.Contains("Sound Click", Host.Output);
+            Assert.InRange(Go(S + "SendFeedback/SendButton").transform.position.x, 0f, Screen.width);
             string form = S + "SendFeedback/Send/", send = "tap " + S + "SendFeedback/SendButton";
             Play.Do("type " + form + "Email parent");
             Play.Do(send);

@@ -115,6 +115,20 @@ namespace Tests
             Play.Run(0.5f);
             Assert.Equal(new[] { true, true, false }, before.OrderBy(p => p.Key.moving ? 0 : 1).Select(p => p.Key.transform.position != p.Value));
 
+            Enter(GameModes.Shapes, 6); // a moving heart and star: each turns back at what it meets, never standing still
+            Shape[] moving = Shapes().Where(s => s.moving).ToArray();
+            int[] still = new int[moving.Length];
+            for (int frame = 0; frame < 180; frame++)
+            {
+                Vector3[] last = moving.Select(s => s.transform.position).ToArray();
+                Play.Frames(1);
+                for (int i = 0; i < moving.Length; i++)
+                {
+                    still[i] = moving[i].transform.position == last[i] ? still[i] + 1 : 0;
+                    Assert.True(still[i] < 10, moving[i].shape + " stands still");
+                }
+            }
+
             Enter(GameModes.Colors, 8); // the blue circle explodes
             Shape circle = Shapes().Single(s => s.exploding);
             Vector3 start = circle.transform.position;

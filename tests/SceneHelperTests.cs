@@ -56,15 +56,15 @@ namespace Tests
             PoolingManager.Instance.DeactivateObjectsOfPrefab(spark);
             Assert.False(first.gameObject.activeSelf || second.gameObject.activeSelf);
 
-            // A shape on the belt is pushed along +x; its trail, bunched at rest, shows once stretched.
-            Shape shape = Play.Find<Shape>();
+            // A shape dragged onto the belt is carried along +x; its trail, bunched at rest, shows once stretched.
+            Shape shape = Find("Shape(Clone)").GetComponent<Shape>();
             TrailMaterialModifier trail = shape.GetComponentInChildren<TrailMaterialModifier>();
             TrailRenderer line = trail.trailRenderer;
             Assert.True(line == null || line.startColor.a == 0f);
-            float beltX = Play.Find<ConveyorBelt>().transform.position.x;
-            shape.transform.position = new Vector3(beltX, shape.transform.position.y, 0f);
+            Play.Do("drag Shape(Clone) GroundOne/ConveyorBelt");
+            float dropped = shape.transform.position.x;
             Play.Frames(5);
-            Assert.True(shape.transform.position.x > beltX + 0.5f);
+            Assert.True(shape.transform.position.x > dropped + 0.5f);
             Assert.True(line == null || line.startColor.a == 1f);
             // Into a hole of its shape: the trail is left behind, then removed.
             foreach (ObjectiveHole hole in Object.FindObjectsOfType<ObjectiveHole>())

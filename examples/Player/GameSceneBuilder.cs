@@ -41,10 +41,10 @@ namespace Player
             float halfWidth = halfHeight * Screen.width / Screen.height;
             GameObject groundOne = Ground("GroundOne", 0f, halfHeight, halfWidth);
             GameObject groundTwo = Ground("GroundTwo", -18f, halfHeight, halfWidth);
-            // A conveyor belt beyond the top wall, off the play field, pushing on any shape that reaches it.
-            BoxCollider belt = Part("ConveyorBelt", groundOne.transform.parent.gameObject, new Vector3(-halfHeight - 2f, 0.5f, 0f), typeof(BoxCollider), typeof(ConveyorBelt)).GetComponent<BoxCollider>();
+            // A conveyor belt on the upper half of the play field's right edge, beside the grid's last column, carrying a shape put on it down the screen (+x).
+            BoxCollider belt = Part("ConveyorBelt", groundOne.transform.parent.gameObject, new Vector3(-halfHeight / 2f, 0.5f, halfWidth - 1.5f), typeof(BoxCollider), typeof(ConveyorBelt)).GetComponent<BoxCollider>();
             belt.isTrigger = true;
-            belt.size = new Vector3(2f, 1f, 2f * halfWidth);
+            belt.size = new Vector3(halfHeight, 1f, 1.5f);
 
             MultiTouchInputManager input = Go("TouchInput", null, typeof(MultiTouchInputManager)).GetComponent<MultiTouchInputManager>();
             input.support3DColliders = true;
@@ -178,13 +178,13 @@ namespace Player
             GameObject bounds = Part("BoxBounds", go, Vector3.zero, typeof(BoxCollider));
             bounds.layer = Scenes.ShapeBoundsLayer;
             bounds.GetComponent<BoxCollider>().isTrigger = true;
-            // Stars and hearts collide through these (their mesh collider becomes a trigger).
+            // Stars and hearts collide through these (their mesh collider becomes a trigger), kept inside the mesh box so the trigger meets an obstacle first.
             GameObject star = Off(Part("StarColliders", go, Vector3.zero));
             GameObject heart = Off(Part("HeartColliders", go, Vector3.zero));
             for (int i = 0; i < 2; i++)
             {
-                Part("Collider" + i, star, Vector3.zero, typeof(BoxCollider)).GetComponent<BoxCollider>().size = i == 0 ? new Vector3(1f, 1f, 0.4f) : new Vector3(0.4f, 1f, 1f);
-                Part("Collider" + i, heart, new Vector3(0f, 0f, i * 0.4f - 0.2f), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.6f);
+                Part("Collider" + i, star, Vector3.zero, typeof(BoxCollider)).GetComponent<BoxCollider>().size = i == 0 ? new Vector3(0.8f, 1f, 0.4f) : new Vector3(0.4f, 1f, 0.8f);
+                Part("Collider" + i, heart, new Vector3(0f, 0f, i * 0.3f - 0.15f), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(0.8f, 1f, 0.5f);
             }
 
             Set(go.GetComponent<Shape>(), "rigidBody", body, "dragAudioSource", drag,

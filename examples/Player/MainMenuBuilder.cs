@@ -77,6 +77,10 @@ namespace Player
 
             Set(dashboard, "menuEquation", equation, "mainMenu", dashboardMain, "loginAndKidsMenu", loginAndKids,
                 "clickAudio", Clip("Click"), "currentKidWidget", kidWidget, "practiceMenu", practice, "specificContentSlider", specificSlide);
+            foreach (Button button in dashboard.GetComponentsInChildren<Button>(true))
+            {
+                button.onClick.AddListener(dashboard.PlayClickSound);
+            }
             Set(menu.GetComponent<MainMenuController>(), "specifiqueMenuUISlide", specificSlide, "practiceContentMenu", practice);
             Set(mainInterface, "ageVerificationGate", gate, "inAppPurchasePopup", purchasePopup);
             Set(menu.GetComponent<SubscriptionButtonDisabler>(), "objectsToDisabled", new GameObject[] { buy, tunnelLock },
@@ -387,6 +391,7 @@ namespace Player
             GameObject sent = Off(Fade(Ui("Sent", t, 0f, 0f, 1800f, 900f), false));
             Label("Text", sent.transform, "feedbackSent", 0f, 0f, 1000f, 100f);
             UISlide sendButton = Slide(ButtonUi("SendButton", t, feedback.SendFeedback, "feedbackSend", 0f, -380f, 300f, 100f).gameObject, 0f, -2f, false);
+            sendButton.isLocal = true;
             Set(feedback, "panSend", send.GetComponent<UIFade>(), "panSent", sent.GetComponent<UIFade>(), "btnSend", sendButton,
                 "txtEmail", InputUi("Email", send.transform, 100f, 300f),
                 "txtPhone", InputUi("Phone", send.transform, 100f, 180f),
