@@ -220,8 +220,7 @@ namespace Tests
 
         private static void Gate()
         {
-            MenuEquation gate = Play.Find<MenuEquation>();
-            Play.Answer("Canvas/MenuEquation/Popup/Key", gate.txtNumber1, gate.txtNumber2);
+            Play.Answer();
             Play.Run(1.5f);
         }
 

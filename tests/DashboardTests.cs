@@ -23,17 +23,10 @@ namespace Tests
         private static string Tr(string id) { return TranslationManager.Instance.Translate(id); }
         private static List<string> Urls() { return Host.Output.Where(l => l.StartsWith("OpenURL ")).Select(l => l.Substring(8)).ToList(); }
 
-        /// <summary>Types the gate's answer on its keypad: the product, or a wrong two-digit number.</summary>
-        private static void Answer(bool right)
-        {
-            MenuEquation gate = Play.Find<MenuEquation>();
-            Play.Answer("Canvas/MenuEquation/Popup/Key", gate.txtNumber1, gate.txtNumber2, right ? 0 : 1);
-        }
-
         private static void OpenDashboard()
         {
             Play.Do("tap " + Home + "ParentsButton");
-            Answer(true);
+            Play.Answer();
             Play.Run(2.5f);
         }
 
@@ -64,7 +57,7 @@ namespace Tests
             Play.Run(1f);
 
             Play.Do("tap " + Home + "ParentsButton");
-            Answer(false);
+            Play.Answer(false);
             Assert.True(gate.imgError.activeSelf);
             Assert.Contains("Sound Failure", Host.Output);
             Play.Run(2f);
@@ -224,11 +217,11 @@ namespace Tests
                 Assert.True(File.Exists(Path.Combine(Play.DataPath, "MoreApps.png")));
 
                 Play.Do("tap " + Home + "MoreApps/Icon");
-                Answer(false);
+                Play.Answer(false);
                 Play.Run(2f);
                 Assert.Empty(Urls());
                 Play.Do("tap " + Home + "MoreApps/Icon");
-                Answer(true);
+                Play.Answer();
                 Play.Run(2f);
                 Assert.Equal(new[] { "market://details?id=" + AppSettings.appName }, Urls());
 

@@ -103,8 +103,8 @@ namespace Tests
                 Run(1); // the store answers
                 Do("tap Canvas/Home/BuyButton");
                 Run(1);
-                AgeVerification gate = Find<AgeVerification>();
-                Answer("Canvas/AgeVerification/Key", gate.txtNumber1, gate.txtNumber2);
+                Answer();
+                Run(1.5f);
                 Do("tap Canvas/InAppPurchasePopup/Buy");
                 Run(1);
             }
@@ -114,12 +114,13 @@ namespace Tests
             }
         }
 
-        /// <summary>A grown-ups' gate answered on its keys ("…/Key"): the product of its two numbers, plus wrongBy.</summary>
-        public static void Answer(string keys, UnityEngine.UI.Text number1, UnityEngine.UI.Text number2, int wrongBy = 0)
+        /// <summary>The grown-ups' gate (the scene's MenuEquation) answered on its keys: the product of its two numbers, or a wrong one.</summary>
+        public static void Answer(bool right = true)
         {
-            foreach (char digit in (int.Parse(number1.text) * int.Parse(number2.text) + wrongBy).ToString())
+            MenuEquation gate = Find<MenuEquation>();
+            foreach (char digit in (int.Parse(gate.txtNumber1.text) * int.Parse(gate.txtNumber2.text) + (right ? 0 : 1)).ToString())
             {
-                Do("tap " + keys + digit);
+                Do("tap Canvas/MenuEquation/Popup/Key" + digit);
             }
         }
 

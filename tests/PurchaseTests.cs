@@ -50,17 +50,17 @@ namespace Tests
         {
             ReachPaywall();
             Play.Do("tap " + Wall + "/Buy");
-            Answer(Wall + "/AgeVerification", false);
-            Assert.True(Player.Commands.Find(Wall + "/AgeVerification/Error").activeSelf);
+            Play.Answer(false);
+            Assert.True(Player.Commands.Find("Canvas/MenuEquation/Popup/Error").activeSelf);
             Play.Run(1.5f);
             Assert.False(Player.Commands.Find(Wall + "/AgeVerification").activeSelf);
             Assert.DoesNotContain(Host.Output, line => line.StartsWith("Purchasing product"));
             Assert.True(Interface.purchaseModeActive);
 
             Play.Do("tap " + Wall + "/Buy");
-            Answer(Wall + "/AgeVerification", true);
+            Play.Answer();
+            Play.Run(1.5f);
             Assert.Contains("InGamePurchaseAgeVerified", Host.Output);
-            Play.Run(0.5f);
             Assert.Contains(Host.Output, line => line.StartsWith("OnPurchaseFailed"));
             string wall = Play.Do("show " + Wall);
             Assert.Contains("BadConnection", wall);
@@ -84,13 +84,13 @@ namespace Tests
             Button tunnel = Player.Commands.Find("Canvas/Home/TunnelButton").GetComponent<Button>();
             Assert.False(tunnel.interactable);
             Play.Do("tap Canvas/Home/BuyButton");
-            Answer("Canvas/AgeVerification", false);
+            Play.Answer(false);
             Play.Run(1.5f);
             Assert.False(Player.Commands.Find(Popup).activeSelf);
 
             Play.Do("tap Canvas/Home/BuyButton");
-            Answer("Canvas/AgeVerification", true);
-            Play.Run(1);
+            Play.Answer();
+            Play.Run(2);
             Assert.Contains("IAPMessage", Play.Do("show " + Popup));
             Assert.True(Camera.main.GetComponent<BlurOptimized>().enabled);
             Play.Do("tap " + Popup + "/Buy");
@@ -120,8 +120,8 @@ namespace Tests
             StoreStandIn.approvePurchases = true;
             try
             {
-                Answer(Wall + "/AgeVerification", true);
-                Play.Run(0.5f);
+                Play.Answer();
+                Play.Run(2);
             }
             finally
             {
@@ -176,13 +176,6 @@ namespace Tests
                 Play.Do("drag " + PathOf(shape.gameObject) + " " + PathOf(hole.gameObject));
                 Play.Run(1);
             }
-        }
-
-        /// <summary>The grown-up gate's product, or a wrong one, on its keypad.</summary>
-        private static void Answer(string gate, bool right)
-        {
-            AgeVerification verification = Player.Commands.Find(gate).GetComponent<AgeVerification>();
-            Play.Answer(gate + "/Key", verification.txtNumber1, verification.txtNumber2, right ? 0 : 1);
         }
 
         /// <summary>The path the Player's commands name the object by.</summary>

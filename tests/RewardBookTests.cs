@@ -189,7 +189,7 @@ namespace Tests
         {
             Play.Do("tap Canvas/Home/ParentsButton");
             Play.Run(1);
-            Answer("Canvas/MenuEquation/Popup/");
+            Play.Answer();
             Play.Run(2);
             Play.Do("tap Canvas/Dashboard/MainMenu/Bottom/Normal/SettingsButton");
             Play.Run(1);
@@ -210,17 +210,6 @@ namespace Tests
         {
             Play.Buy();
             Assert.True(AccountManager.Instance.InApp());
-        }
-
-        /// <summary>A grown-ups' gate: the product of its two numbers on its keys.</summary>
-        private static void Answer(string gate)
-        {
-            Play.Answer(gate + "Key", Number(gate + "Number1"), Number(gate + "Number2"));
-        }
-
-        private static Text Number(string path)
-        {
-            return Player.Commands.Find(path).GetComponent<Text>();
         }
     }
 }

@@ -191,8 +191,7 @@ namespace Tests
             Assert.Equal((2, 0, 1), (state.GetShapeMastery(ShapeType.Star), state.GetShapeMastery(ShapeType.Heart), state.GetColorMastery(ShapeColor.White)));
 
             Play.Do("tap Canvas/Home/ParentsButton");
-            MenuEquation gate = Play.Find<MenuEquation>();
-            Play.Answer("Canvas/MenuEquation/Popup/Key", gate.txtNumber1, gate.txtNumber2);
+            Play.Answer();
             Play.Run(2);
             Play.Do("tap Canvas/Dashboard/MainMenu/Bottom/Normal/SettingsButton");
             Play.Run(2);

@@ -464,7 +464,7 @@ namespace Player
                 "priceText", Label("Price", payWall.transform, null, 0f, 0f),
                 "badConnectionMessage", Label("BadConnection", payWall.transform, "iapBadConnection", 0f, 150f, 1200f, 100f).gameObject,
                 "IAPMessage", Label("IAPMessage", payWall.transform, "iapMessage", 0f, 150f, 1200f, 100f).gameObject,
-                "clickAudio", Clip("Click"), "ageVerificationGate", AgeGate(payWall.transform));
+                "clickAudio", Clip("Click"), "ageVerificationGate", AgeGate(payWall.transform, Equation(root)));
             ButtonUi("Buy", payWall.transform, popup.TryAndBuy, "iapBuy", 0f, -200f, 400f, 120f).onClick.AddListener(popup.PlayClickSound);
             ButtonUi("Retry", payWall.transform, popup.Retry, "iapRetry", 0f, -350f, 300f, 100f).onClick.AddListener(popup.PlayClickSound);
             ButtonUi("Close", payWall.transform, popup.CloseButton, "close", 850f, 450f, 100f, 100f).onClick.AddListener(popup.PlayClickSound);

@@ -38,7 +38,7 @@ namespace Player
             DashboardController dashboard = Ui("Dashboard", canvas, 0f, 0f, 1920f, 1080f, typeof(DashboardController)).GetComponent<DashboardController>();
             MenuEquation equation = Equation(canvas);
             KidNameEditor kidNameEditor = KidEditor(canvas);
-            AgeVerification gate = AgeGate(canvas);
+            AgeVerification gate = AgeGate(canvas, equation);
             GameObject purchasePopup = PurchasePopup(canvas, gate, blur);
 
             // Home screen
@@ -99,13 +99,6 @@ namespace Player
             return slide;
         }
 
-        private static GameObject Fade(GameObject go, bool closedAtStart)
-        {
-            go.AddComponent<CanvasGroup>();
-            go.AddComponent<UIFade>().closedAtStart = closedAtStart;
-            return go;
-        }
-
         /// <summary>A full-panel container of the dashboard.</summary>
         private static Transform Panel(string name, Transform parent)
         {
@@ -120,28 +113,6 @@ namespace Player
         }
 
         // ---- home
-
-        private static MenuEquation Equation(Transform canvas)
-        {
-            GameObject go = Ui("MenuEquation", canvas, 0f, 0f, 1920f, 1080f);
-            MenuEquation equation = go.AddComponent<MenuEquation>();
-            UIFade clickOut = Fade(Ui("ClickOut", go.transform, 0f, 0f, 1920f, 1080f, typeof(Image)), true).GetComponent<UIFade>();
-            clickOut.gameObject.AddComponent<Button>().onClick.AddListener(equation.Hide);
-            GameObject popup = Ui("Popup", go.transform, 0f, 0f, 1200f, 600f, typeof(Image));
-            popup.transform.localScale = Vector3.zero;
-            Label("Question", popup.transform, "equationTitle", 0f, 220f, 1000f, 80f);
-            Set(equation,
-                "txtNumber1", Label("Number1", popup.transform, null, -300f, 50f),
-                "txtNumber2", Label("Number2", popup.transform, null, -100f, 50f),
-                "txtAnswer1", Label("Answer1", popup.transform, null, 100f, 50f),
-                "txtAnswer2", Label("Answer2", popup.transform, null, 300f, 50f),
-                "imgSuccess", Off(Ui("Success", popup.transform, 0f, -250f, 200f, 100f, typeof(Image))),
-                "imgError", Off(Ui("Error", popup.transform, 0f, -250f, 200f, 100f, typeof(Image))),
-                "popup", popup,
-                "clickOutZone", clickOut);
-            Keypad(popup.transform, equation.EnterAnswer);
-            return equation;
-        }
 
         private static CurrentKidWidget KidWidget(Transform home, MenuEquation equation, KidNameEditor editor, DashboardController dashboard)
         {
