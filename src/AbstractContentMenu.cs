@@ -9,7 +9,7 @@ using UnityEngine;
 public abstract class AbstractContentMenu : MonoBehaviour
 {
     // Seconds the menu stays up after being hidden: the time its panels take to slide out.
-    public float delayHide = 1f;
+    private const float delayHide = 1f;
 
     private int visibilityCount;
 
@@ -38,7 +38,7 @@ public abstract class AbstractContentMenu : MonoBehaviour
 
     protected virtual float DelayHide
     {
-        get { return this.delayHide; }
+        get { return delayHide; }
     }
 
     private IEnumerator HideAfterDelay(int pVisibilityCount)

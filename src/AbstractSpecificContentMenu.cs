@@ -9,30 +9,16 @@ public abstract class AbstractSpecificContentMenu : AbstractContentMenu
 {
     // Translation id of the title written at the top of the shared panel.
     public string titleId;
-    // The shared panel; when left empty, the one above this menu (the panel may be closed).
+    // The shared panel.
     public SpecificContentMenuController specificContentMenuController;
 
+    // The specific menus call it from their own Start.
     protected void Start()
     {
-        this.FindController();
-    }
-
-    private void FindController()
-    {
-        if (this.specificContentMenuController == null)
-        {
-            SpecificContentMenuController[] controllers = GetComponentsInParent<SpecificContentMenuController>(true);
-            if (controllers.Length > 0)
-            {
-                this.specificContentMenuController = controllers[0];
-            }
-        }
     }
 
     public override void SetVisibility(bool pIsShown)
     {
-        this.FindController();
-
         if (pIsShown)
         {
             this.specificContentMenuController.Title = this.titleId;

@@ -8,10 +8,10 @@ using UnityEngine;
 public class Ballon : MonoBehaviour
 {
     // Local distance the balloon travels to come in and to go away.
-    public float riseDistance = 1200f;
-    public float showDuration = 1.5f;
-    public float hideDuration = 1f;
-    public float maxShowDelay = 0.5f;
+    private const float riseDistance = 1200f;
+    private const float showDuration = 1.5f;
+    private const float hideDuration = 1f;
+    private const float maxShowDelay = 0.5f;
 
     private Vector3 restPosition;
     private bool isInitialized;
@@ -26,7 +26,7 @@ public class Ballon : MonoBehaviour
 
         iTween.Stop(this.gameObject);
         this.gameObject.SetActive(true);
-        this.transform.localPosition = this.restPosition + Vector3.down * this.riseDistance;
+        this.transform.localPosition = this.restPosition + Vector3.down * riseDistance;
 
         if (!this.gameObject.activeInHierarchy)
         {
@@ -36,8 +36,8 @@ public class Ballon : MonoBehaviour
 
         iTween.MoveTo(this.gameObject, iTween.Hash(
             "position", this.restPosition,
-            "time", this.showDuration,
-            "delay", Random.Range(0f, this.maxShowDelay),
+            "time", showDuration,
+            "delay", Random.Range(0f, maxShowDelay),
             "isLocal", true,
             "EaseType", iTween.EaseType.easeOutExpo));
     }
@@ -52,8 +52,8 @@ public class Ballon : MonoBehaviour
 
         iTween.Stop(this.gameObject);
         iTween.MoveTo(this.gameObject, iTween.Hash(
-            "position", this.restPosition + Vector3.up * this.riseDistance,
-            "time", this.hideDuration,
+            "position", this.restPosition + Vector3.up * riseDistance,
+            "time", hideDuration,
             "isLocal", true,
             "EaseType", iTween.EaseType.linear,
             "oncomplete", "HideCompleted"));

@@ -7,8 +7,6 @@
  * (KidManagement) and the current kid widget of the home screen.
  */
 using System;
-using System.Collections;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,11 +17,7 @@ public class ContentMenuLoginAndKids : AbstractSpecificContentMenu
     public GameObject homeScreenCurrentKidPanel;
     public InputField txtEmail;
     public InputField txtPassword;
-    public GameObject imgEmailError;
-    public GameObject imgPasswordError;
     public Text lblMessage;
-
-    private bool isRequesting;
 
     public override void SetVisibility(bool pIsShown)
     {
@@ -68,42 +62,21 @@ public class ContentMenuLoginAndKids : AbstractSpecificContentMenu
         this.panKids.SetActive(isConnected);
         this.homeScreenCurrentKidPanel.SetActive(isConnected);
 
-        this.imgEmailError.SetActive(false);
-        this.imgPasswordError.SetActive(false);
         this.lblMessage.gameObject.SetActive(false);
         this.txtPassword.text = string.Empty;
     }
 
     public void Login()
     {
-        if (this.isRequesting)
-        {
-            return;
-        }
-
-        string email = this.txtEmail.text.Trim();
-        if (!this.IsMailValid(email))
-        {
-            this.ShowError(this.imgEmailError);
-        }
-        else if (this.txtPassword.text == string.Empty)
-        {
-            this.ShowError(this.imgPasswordError);
-        }
-        else
-        {
-            this.isRequesting = true;
-            this.lblMessage.gameObject.SetActive(false);
-            RequestManager.Instance.RequestEnter(email, this.txtPassword.text, new Action<ResponseRequest>(this.EnterCompleted));
-        }
+        this.lblMessage.gameObject.SetActive(false);
+        RequestManager.Instance.RequestEnter(this.txtEmail.text.Trim(), this.txtPassword.text, new Action<ResponseRequest>(this.EnterCompleted));
     }
 
     private void EnterCompleted(ResponseRequest response)
     {
         if (!response.SuccessRequest() || !AccountManager.Instance.IsConnected())
         {
-            this.isRequesting = false;
-            this.ShowMessage(this.IsUnauthorized(response.Error()) ? "loginFailed" : "connectionError", false);
+            this.ShowMessage("loginFailed", false);
             return;
         }
 
@@ -129,64 +102,17 @@ public class ContentMenuLoginAndKids : AbstractSpecificContentMenu
 
     private void FetchCompleted(ResponseRequest response)
     {
-        this.isRequesting = false;
-
-        // The menu may be gone with its scene.
-        if (this == null)
-        {
-            return;
-        }
-
         this.Refresh();
     }
 
     public void ForgotPassword()
     {
-        if (this.isRequesting)
-        {
-            return;
-        }
-
-        string email = this.txtEmail.text.Trim();
-        if (!this.IsMailValid(email))
-        {
-            this.ShowError(this.imgEmailError);
-            return;
-        }
-
-        this.isRequesting = true;
-        RequestManager.Instance.RequestForgotPassword(email, new Action<ResponseRequest>(this.ForgotPasswordCompleted));
+        RequestManager.Instance.RequestForgotPassword(this.txtEmail.text.Trim(), new Action<ResponseRequest>(this.ForgotPasswordCompleted));
     }
 
     private void ForgotPasswordCompleted(ResponseRequest response)
     {
-        this.isRequesting = false;
-
-        if (this == null)
-        {
-            return;
-        }
-
         this.ShowMessage(response.SuccessRequest() ? "passwordSent" : "connectionError", response.SuccessRequest());
-    }
-
-    private bool IsUnauthorized(string pError)
-    {
-        if (pError == null)
-        {
-            return false;
-        }
-
-        try
-        {
-            CheckErrorResponse.CheckUnauthorizedException(pError);
-        }
-        catch (UnauthorizedAccessException)
-        {
-            return true;
-        }
-
-        return pError.StartsWith("401");
     }
 
     private void ShowMessage(string pTextId, bool pSuccess)
@@ -198,34 +124,5 @@ public class ContentMenuLoginAndKids : AbstractSpecificContentMenu
 
         this.lblMessage.text = TranslationManager.Instance.Translate(pTextId);
         this.lblMessage.gameObject.SetActive(true);
-    }
-
-    private void ShowError(GameObject pErrorObject)
-    {
-        if (!pErrorObject.activeSelf)
-        {
-            StartCoroutine(this.Error(pErrorObject));
-        }
-    }
-
-    private IEnumerator Error(GameObject pErrorObject)
-    {
-        SoundManager.Instance.PlaySoundSuccess(false);
-
-        pErrorObject.SetActive(true);
-        pErrorObject.transform.localScale = Vector3.zero;
-        iTween.ScaleTo(pErrorObject, new Vector3(1f, 1f, 1f), 0.4f);
-
-        yield return new WaitForSeconds(2f);
-        iTween.ScaleTo(pErrorObject, new Vector3(0f, 0f, 0f), 1f);
-
-        yield return new WaitForSeconds(1f);
-        pErrorObject.SetActive(false);
-    }
-
-    private bool IsMailValid(string pEmailAdress)
-    {
-        Regex regex = new Regex(@"^(?(\"")(\""[^\""]+?\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9]{2,17}))$", RegexOptions.IgnoreCase);
-        return regex.IsMatch(pEmailAdress);
     }
 }

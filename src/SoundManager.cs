@@ -1,6 +1,6 @@
 /*
  * Plays the game's short sounds (clicks, collisions, spoken shape and colour names, the success and
- * failure jingles) through one AudioSource, unless the parent turned the sound off in the settings.
+ * failure jingles) through its AudioSource; the sound setting mutes the listener (AccountManager).
  * One instance lives across scenes; a second one, brought by a later scene, removes itself.
  */
 using UnityEngine;
@@ -23,11 +23,6 @@ public class SoundManager : MonoBehaviour
                 instance = FindObjectOfType<SoundManager>();
             }
 
-            if (instance == null)
-            {
-                instance = new GameObject("SoundManager").AddComponent<SoundManager>();
-            }
-
             return instance;
         }
     }
@@ -41,24 +36,8 @@ public class SoundManager : MonoBehaviour
         }
 
         instance = this;
+        audioSource = GetComponent<AudioSource>();
         DontDestroyOnLoad(gameObject);
-    }
-
-    private AudioSource Source
-    {
-        get
-        {
-            if (audioSource == null)
-            {
-                audioSource = GetComponent<AudioSource>();
-                if (audioSource == null)
-                {
-                    audioSource = gameObject.AddComponent<AudioSource>();
-                }
-            }
-
-            return audioSource;
-        }
     }
 
     public void PlaySound(AudioClip pClip)
@@ -68,12 +47,7 @@ public class SoundManager : MonoBehaviour
 
     public void PlaySound(AudioClip pClip, float pVolume)
     {
-        if (pClip == null || !AccountManager.Instance.Sound())
-        {
-            return;
-        }
-
-        Source.PlayOneShot(pClip, pVolume);
+        audioSource.PlayOneShot(pClip, pVolume);
     }
 
     public void PlaySoundSuccess(bool pSuccess)
@@ -86,7 +60,7 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     public void PlaySoundEliminateSpatialBlend(AudioClip pClip)
     {
-        Source.spatialBlend = 0f;
+        audioSource.spatialBlend = 0f;
         PlaySound(pClip);
     }
 }

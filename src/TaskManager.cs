@@ -1,7 +1,7 @@
 /*
  * The queued runner of the requests, on the "TaskManager" GameObject that RequestManager finds or
  * creates. Tasks wait in RequestQueue and are sent one at a time, in order, through the
- * AsyncHttpRequest component beside it; AsyncHttpRequest removes each task when its reply (or time
+ * AsyncHttpRequest component it adds beside it; AsyncHttpRequest removes each task when its reply (or time
  * out) is in, and the next one starts. The object outlives scene loads so no reply is lost.
  */
 using UnityEngine;
@@ -13,9 +13,7 @@ public class TaskManager : MonoBehaviour {
     void Awake() {
         DontDestroyOnLoad(gameObject);
 
-        asyncHttpRequest = GetComponent<AsyncHttpRequest>();
-        if (asyncHttpRequest == null)
-            asyncHttpRequest = gameObject.AddComponent<AsyncHttpRequest>();
+        asyncHttpRequest = gameObject.AddComponent<AsyncHttpRequest>();
     }
 
     void Update() {

@@ -33,12 +33,6 @@ namespace Tests
             Requests.RequestEventLaunchGame(null); // logged out: stored for the login
             OpenLogin();
             ContentMenuLoginAndKids menu = Play.Find<ContentMenuLoginAndKids>();
-            Play.Do("type " + Login + "Email not-an-email");
-            Tap(Login + "LoginButton");
-            Play.Do("type " + Login + "Email ann@example.com");
-            Tap(Login + "LoginButton"); // no password
-            Assert.True(menu.imgEmailError.activeSelf && menu.imgPasswordError.activeSelf);
-
             LogIn("ann@example.com", "pw");
             Assert.Equal(Account.TokenAccount(), Saved().token);
             Server.Kid kid = Kids("ann@example.com").Single();

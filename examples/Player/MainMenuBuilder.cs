@@ -394,8 +394,6 @@ namespace Player
             Set(menu, "panLogin", login.gameObject, "panKids", kids, "homeScreenCurrentKidPanel", kidWidget,
                 "txtEmail", InputUi("Email", login, 100f, 250f),
                 "txtPassword", InputUi("Password", login, 100f, 120f),
-                "imgEmailError", Off(Label("EmailError", login, "loginErrorEmail", 700f, 250f).gameObject),
-                "imgPasswordError", Off(Label("PasswordError", login, "loginErrorPassword", 700f, 120f).gameObject),
                 "lblMessage", Label("Message", login, null, 0f, -330f, 1200f, 80f));
             return menu;
         }

@@ -13,12 +13,13 @@ namespace HTTP
 	{
 		private static readonly HttpClient client = new HttpClient();
 
-		public string method;
-		public Uri uri;
 		public byte[] bytes = new byte[0];
-		public int status;
 		public Exception exception;
-		public volatile RequestState state = RequestState.Waiting;
+
+		private string method;
+		private Uri uri;
+		private int status;
+		private volatile RequestState state = RequestState.Waiting;
 
 		private byte[] body;
 		private Dictionary<string, string> headers = new Dictionary<string, string>();
