@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         float? m_aspect;
@@ -13,14 +11,9 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
         public float aspect { get => m_aspect ?? (float)Screen.width / Screen.height; set => m_aspect = value; }
-        public void ResetAspect() => m_aspect = null;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
@@ -28,7 +21,6 @@ namespace UnityEngine
         public static Camera[] allCameras =>
             World.objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>())
                 .Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         // Half the view's height and width at distance z in front of the camera.
         Vector2 HalfSize(float z)

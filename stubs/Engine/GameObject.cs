@@ -16,9 +16,7 @@ namespace UnityEngine
         public Transform transform { get; internal set; }
         public int layer { get; set; }
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
-        public bool isStatic { get; set; }
         public GameObject gameObject => this;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
@@ -176,7 +174,6 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             World.objects.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
     }

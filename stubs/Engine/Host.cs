@@ -44,7 +44,6 @@ namespace UnityEngine
 
         public static void SetLayerName(int layer, string name) => layerNames[layer] = name;
         internal static int LayerOf(string name) => layerNames.Where(p => p.Value == name).Select(p => p.Key).DefaultIfEmpty(-1).First();
-        internal static string LayerName(int layer) => layerNames.TryGetValue(layer, out string n) ? n : "";
 
         public static void Run(float seconds)
         {
@@ -284,15 +283,10 @@ namespace UnityEngine
         static float m_deltaTime, m_unscaledDeltaTime;
 
         public static float deltaTime => inFixedStep ? fixedDeltaTime : m_deltaTime;
-        public static float unscaledDeltaTime => m_unscaledDeltaTime;
-        public static float smoothDeltaTime => m_deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float time => inFixedStep ? (float)fixedNow : (float)now;
-        public static float fixedTime => (float)fixedNow;
-        public static float unscaledTime => (float)unscaledNow;
         public static float timeSinceLevelLoad => (float)(now - levelStart);
-        public static float realtimeSinceStartup => (float)unscaledNow;
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame()
@@ -313,22 +307,9 @@ namespace UnityEngine
         }
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
-
     public static class Screen
     {
         public static int width = 1920;
         public static int height = 1080;
-        public static float dpi = 320f;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen = true;
-        public static int sleepTimeout;
-        public static Rect safeArea => new Rect(0, 0, width, height);
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 }

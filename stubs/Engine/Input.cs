@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get => position; set => position = value; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
@@ -36,8 +35,6 @@ namespace UnityEngine
         static Touch[] current = new Touch[0];
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported => true;
-        public static bool mousePresent => false;
         public static int touchCount => current.Length;
         public static Touch[] touches => (Touch[])current.Clone();
         public static Touch GetTouch(int index) => current[index];
@@ -47,10 +44,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && began;
         public static bool GetMouseButtonUp(int button) => button == 0 && ended;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool anyKeyDown => keysDown.Count > 0 || began;
-        public static bool anyKey => keysDown.Count > 0 || touching;
 
         internal static void HostPress(Vector2 p) { fingerDown = true; pressedSinceFrame = true; fingerPos = p; }
         internal static void HostMove(Vector2 p) { if (fingerDown) fingerPos = p; }

@@ -208,8 +208,6 @@ namespace UnityEngine
         public Color GetColor(string name) { return Get<Color>(name); }
         public float GetFloat(string name) { return Get<float>(name); }
         public int GetInt(string name) { return (int)Get<float>(name); }
-        public Vector4 GetVector(string name) { return Get<Vector4>(name); }
-        public bool HasProperty(string name) { return properties.ContainsKey(name); }
 
         private T Get<T>(string name)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour and coroutines: StartCoroutine/StopCoroutine,
-// Invoke/InvokeRepeating/CancelInvoke, and the yield instructions (WaitForSeconds, WaitForEndOfFrame,
+// Invoke/InvokeRepeating, and the yield instructions (WaitForSeconds, WaitForEndOfFrame,
 // WaitForFixedUpdate, WaitUntil/WaitWhile, CustomYieldInstruction, nested IEnumerator or Coroutine).
 using System;
 using System.Collections;
@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool awoken, live, started;
 
         public bool useGUILayout { get; set; }
-        public static void print(object message) => Host.Print(message?.ToString() ?? "Null");
 
         public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -44,16 +43,11 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Mine()) if (c.root == routine) c.done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
         public void StopCoroutine(string methodName) { foreach (Coroutine c in Mine()) if (c.methodName == methodName) c.done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine c in Mine()) c.done = true; }
         IEnumerable<Coroutine> Mine() => World.coroutines.Where(c => c.owner == this).ToList();
 
         public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             World.invokes.Add(new World.Invocation { target = this, method = methodName, at = Time.now + time, repeat = repeatRate, frame = Time.frameCount });
-        public void CancelInvoke() => World.invokes.RemoveAll(i => i.target == this);
-        public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking() => World.invokes.Any(i => i.target == this);
-        public bool IsInvoking(string methodName) => World.invokes.Any(i => i.target == this && i.method == methodName);
     }
 
     public class YieldInstruction { }

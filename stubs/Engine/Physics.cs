@@ -88,7 +88,6 @@ namespace UnityEngine
         public float angularDrag = 0.05f;
         public RigidbodyConstraints constraints;
         internal Vector3 pendingForce, pendingVelocity;
-        internal Vector3? movePosition;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -104,8 +103,6 @@ namespace UnityEngine
                 default: pendingVelocity += force; break;
             }
         }
-        public void MovePosition(Vector3 p) => movePosition = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
         public void Sleep() => velocity = angularVelocity = Vector3.zero;
         public void WakeUp() { }
         internal bool Frozen(int axis) => (constraints & (RigidbodyConstraints)(2 << axis)) != 0;
@@ -117,7 +114,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public Collider thisCollider { get; internal set; }
         public Collider otherCollider { get; internal set; }
-        public float separation => 0f;
     }
 
     public class Collision
@@ -128,9 +124,6 @@ namespace UnityEngine
         public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
-        public Vector3 impulse => Vector3.zero;
     }
 
     public struct RaycastHit
@@ -146,7 +139,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers = true;
         const float ContactOffset = 0.01f, Friction = 0.6f;
@@ -156,7 +148,6 @@ namespace UnityEngine
 
         public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore; }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers[layer1, layer2];
         public static void IgnoreCollision(Collider a, Collider b) => IgnoreCollision(a, b, true);
         public static void IgnoreCollision(Collider a, Collider b, bool ignore)
         {
@@ -227,7 +218,6 @@ namespace UnityEngine
         static void Move(Rigidbody body, float dt, List<Collider> colliders, Dictionary<Collider, Rigidbody> bodyOf)
         {
             Transform t = body.transform;
-            if (body.movePosition.HasValue) { t.position = body.movePosition.Value; body.movePosition = null; }
             if (body.isKinematic) { body.pendingForce = body.pendingVelocity = Vector3.zero; return; }
             Vector3 v = body.velocity + body.pendingVelocity + body.pendingForce * dt;
             if (body.useGravity) v += gravity * dt;
@@ -478,8 +468,6 @@ namespace UnityEngine
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
-        public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            GetRayIntersectionAll(ray, distance, layerMask).FirstOrDefault();
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {

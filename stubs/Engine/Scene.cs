@@ -12,7 +12,6 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress => done ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         bool IYieldDone.Done => done;
     }
 }
@@ -22,11 +21,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal string m_name;
-        internal int m_index;
         public string name => m_name;
-        public int buildIndex => m_index;
-        public bool isLoaded => m_name != null;
-        public bool IsValid() => m_name != null;
     }
 
     public enum LoadSceneMode { Single, Additive }
@@ -34,7 +29,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static readonly List<KeyValuePair<string, Action>> builders = new List<KeyValuePair<string, Action>>();
-        static Scene active = new Scene { m_name = "", m_index = -1 };
+        static Scene active = new Scene { m_name = "" };
         static string pending;
         static AsyncOperation pendingOp;
 
@@ -83,7 +78,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in World.objects.ToArray())
                 if (!go.destroyed && go.transform.parentField == null && !go.keep) World.DestroyNow(go);
             World.pendingDestroys.RemoveAll(d => d.Key.destroyed);
-            active = new Scene { m_name = sceneName, m_index = index };
+            active = new Scene { m_name = sceneName };
             Time.LevelLoaded();
             // As in Unity, every object of the scene exists (fields set) before the first Awake.
             var before = new HashSet<GameObject>(World.objects);
@@ -97,7 +92,7 @@ namespace UnityEngine.SceneManagement
         internal static void ResetAll()
         {
             builders.Clear();
-            active = new Scene { m_name = "", m_index = -1 };
+            active = new Scene { m_name = "" };
             pending = null; pendingOp = null;
         }
     }
