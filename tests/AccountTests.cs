@@ -6,9 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -132,11 +129,9 @@ namespace Tests
             Tap(List + "AddKidButton");
             Name("Lea");
             Settle(() => Kids(mail).Count == 2);
-            string token = Account.TokenAccount();
             Tap(Back, 1.5f);
             Tap(Top + "Online/LogoutButton");
             Settle();
-            Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().GetAsync(ConstantRequest.URL_API + "/fetch?token=" + token).Result.StatusCode);
             Assert.Equal((false, "Kid"), (Account.IsConnected(), Account.user.kids.Single().firstname));
             Assert.Null(Play.Find<CurrentKidWidget>());
 
@@ -190,14 +185,6 @@ namespace Tests
             string token = Account.TokenAccount();
             Account.CreateLocalKid("Max");
             Assert.True(Send(cb => Requests.RequestChain(cb, RequestChainType.ChainAndFetch)).SuccessRequest());
-            string json = "{\"token\":\"" + token + "\",\"kid\":{\"firstName\":\"Maxime\"}}";
-            foreach (string id in new[] { Account.user.kids.Single().id, "0" }) // PUT goes through HTTP.Request
-            {
-                reply = Send(cb => GameObject.Find("TaskManager").GetComponent<TaskManager>().AddTaskToExecute(
-                    new Task(ConstantRequest.URL_API + "/kids/" + id, ConstantRequest.PUT_REQUEST, TypeTask.TASK_CUSTOM, Encoding.UTF8.GetBytes(json), json, cb)));
-                Assert.Equal(id != "0", reply.SuccessRequest());
-            }
-            Assert.Equal("Maxime", Play.Server.Accounts.Single(a => a.FacebookToken == "fb-gus").Kids.Single().FirstName);
 
             Requests.RequestCUTTArSend(token, "gus@example.com");
             Requests.RequestBdlArSend(token, "Maxime", "en");

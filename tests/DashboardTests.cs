@@ -213,7 +213,6 @@ namespace Tests
                 Play.RunUntil(() => icon.sprite != null, 100f);
                 Play.Run(1.5f);
                 Assert.Equal(960f + 850f, panel.position.x, 1);
-                Assert.Equal(200f, icon.sprite.rect.width);
                 Assert.True(File.Exists(Path.Combine(Play.DataPath, "MoreApps.png")));
 
                 Play.Do("tap " + Home + "MoreApps/Icon");

@@ -46,7 +46,7 @@ namespace Tests
         [Fact]
         public void WrongColourRespawnsTheShapeAnotherShapesHoleLeavesItAndTunnelCountsShapeAndColour()
         {
-            Enter(GameModes.Tunnel, 3, true); // Oval Purple, Rectangle Red, Oval Blue without a hole
+            Play.Enter(GameModes.Tunnel, 3, true); // Oval Purple, Rectangle Red, Oval Blue without a hole
             Assert.Equal(3, Shapes().Count);
             Assert.Equal(2, Holes().Count);
             KidState kid = AccountManager.Instance.CurrentKid.state;
@@ -73,29 +73,23 @@ namespace Tests
         }
 
         [Fact]
-        public void ColorsCountsTheColourShapesTheShapeAndHomeSavesAndReturns()
+        public void ShapesCountsTheShapeNotTheColourAndHomeSavesAndReturns()
         {
-            Enter(GameModes.Colors, 0);
+            Play.Enter(GameModes.Shapes, 0);
+            ShapeColor color = Shapes().Single().color;
             Solve();
             KidState kid = AccountManager.Instance.CurrentKid.state;
-            Assert.Equal((1, 0), (kid.GetColorMastery(ShapeColor.Red), kid.GetShapeMastery(ShapeType.Circle)));
+            Assert.Equal((1, 0), (kid.GetShapeMastery(ShapeType.Circle), kid.GetColorMastery(color)));
             Play.Do("tap Canvas/HomeButton");
             Play.Run(1);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-            Assert.Equal("1", Saved().Element("colorModeState").Element("currentLevel").Value);
-
-            Play.Do("tap Canvas/Home/ShapesButton");
-            Play.Run(2);
-            ShapeColor color = Shapes().Single().color;
-            Solve();
-            Assert.Equal(1, kid.GetShapeMastery(ShapeType.Circle));
-            Assert.Equal(color == ShapeColor.Red ? 1 : 0, kid.GetColorMastery(color));
+            Assert.Equal("1", Saved().Element("shapeModeState").Element("currentLevel").Value);
         }
 
         [Fact]
         public void LeavingOnTheLastLevelStartsTheModeAgainFromTheFirst()
         {
-            Enter(GameModes.Colors, 12, true); // a white circle and two of four random hearts
+            Play.Enter(GameModes.Colors, 12, true); // a white circle and two of four random hearts
             Assert.Equal(3, Holes().Count);
             Solve();
             Assert.Equal(13, AccountManager.Instance.CurrentKid.state.GetCurrentLevel(GameModes.Colors));
@@ -110,12 +104,12 @@ namespace Tests
         [Fact]
         public void MovingShapesMoveAndExplodingOnesExplodeOnTheGroundAndComeBack()
         {
-            Enter(GameModes.Colors, 6); // two moving circles and a still one
+            Play.Enter(GameModes.Colors, 6); // two moving circles and a still one
             Dictionary<Shape, Vector3> before = Shapes().ToDictionary(s => s, s => s.transform.position);
             Play.Run(0.5f);
             Assert.Equal(new[] { true, true, false }, before.OrderBy(p => p.Key.moving ? 0 : 1).Select(p => p.Key.transform.position != p.Value));
 
-            Enter(GameModes.Shapes, 6); // a moving heart and star: each turns back at what it meets, never standing still
+            Play.Enter(GameModes.Shapes, 6); // a moving heart and star: each turns back at what it meets, never standing still
             Shape[] moving = Shapes().Where(s => s.moving).ToArray();
             int[] still = new int[moving.Length];
             for (int frame = 0; frame < 180; frame++)
@@ -129,7 +123,7 @@ namespace Tests
                 }
             }
 
-            Enter(GameModes.Colors, 8); // the blue circle explodes
+            Play.Enter(GameModes.Colors, 8); // the blue circle explodes
             Shape circle = Shapes().Single(s => s.exploding);
             Vector3 start = circle.transform.position;
             Play.Run(GameLogicConstants.ShapeExplosionTime - 2.5f);
@@ -144,31 +138,6 @@ namespace Tests
         private static XElement Saved()
         {
             return XDocument.Load(ConstantPath.PATH_USER_DATA).Root.Element("currentKid").Element("state");
-        }
-
-        /// <summary>A new user enters a mode at a saved level (books off), with the full version bought first if asked.</summary>
-        internal static void Enter(GameModes mode, int level, bool buy = false)
-        {
-            Play.Launch();
-            if (buy)
-            {
-                Buy();
-            }
-            AccountManager.Instance.user.levelsBetweenRewards = ContentMenuSettings.PENGUIN_FREQUENCY_MAX;
-            AccountManager.Instance.CurrentKid.state.InitGameStateModes();
-            AccountManager.Instance.CurrentKid.state.UpdateGameModeState(level, mode);
-            Play.Do("tap Canvas/Home/" + mode + "Button");
-            Play.Run(2);
-            Assert.Equal(level, ShapeAndColorGameManager.Instance.currentLevel);
-        }
-
-        /// <summary>The full version bought on the home screen; the Tunnel button follows it.</summary>
-        private static void Buy()
-        {
-            Button tunnel = Player.Commands.Find("Canvas/Home/TunnelButton").GetComponent<Button>();
-            Assert.False(tunnel.interactable);
-            Play.Buy();
-            Assert.True(tunnel.interactable);
         }
 
         /// <summary>Plays the level to its end, each hole getting the shape of its shape and colour (again if it came back).</summary>

@@ -20,7 +20,7 @@ namespace Tests
         [Fact]
         public void ShapeSectionTurnsAnotherShapeIntoItsTypeLitUntilExitOrForOneAndAHalfSeconds()
         {
-            Enter(GameModes.Shapes, 4); // a red star without a hole, a red circle hole, sections Circle Square Triangle
+            Play.Enter(GameModes.Shapes, 4); // a red star without a hole, a red circle hole, sections Circle Square Triangle
             Shape star = Shapes().Single(s => s.shape == ShapeType.Star);
             ShapeMachineTransformer circle = Object.FindObjectsOfType<ShapeMachineTransformer>().Single(t => t.shapeSymbol.sprite.name == "CircleSymbol");
             Vector3 front = Approach(star, new[] { circle.transform }, out Vector3 at);
@@ -48,7 +48,7 @@ namespace Tests
         [Fact]
         public void ColourSectionGivesItsColourAndTheTwoMixableSectionsTheirMix()
         {
-            Enter(GameModes.Colors, 7); // a green square without a hole, an orange square hole; sections Red Yellow Green
+            Play.Enter(GameModes.Colors, 7); // a green square without a hole, an orange square hole; sections Red Yellow Green
             Shape square = Shapes().Single(s => s.shape == ShapeType.Square);
             Transform[] sections = Object.FindObjectsOfType<ColorMachineSection>().Select(c => c.transform).OrderBy(t => t.name).ToArray();
             Assert.Contains("Sound ColorTransformation", Through(square, sections[0]));
@@ -65,7 +65,7 @@ namespace Tests
         [Fact]
         public void FirstMachineLevelShowsTheHelpArrowUntilAMachineChangesAShape()
         {
-            Enter(GameModes.Colors, 3);
+            Play.Enter(GameModes.Colors, 3);
             Solve();
             GameObject arrow = Player.Commands.Find("HelpArrow(Clone)");
             Assert.True(arrow != null && arrow.activeInHierarchy);

@@ -112,6 +112,48 @@ namespace Tests
             {
                 UnityEngine.Purchasing.StoreStandIn.approvePurchases = false;
             }
+            Assert.True(AccountManager.Instance.InApp());
+        }
+
+        /// <summary>A new user enters a mode at a saved level (books off), with the full version bought first if asked.</summary>
+        public static void Enter(GameModes mode, int level, bool buy = false)
+        {
+            Launch();
+            if (buy)
+            {
+                Buy();
+            }
+            AccountManager.Instance.user.levelsBetweenRewards = ContentMenuSettings.PENGUIN_FREQUENCY_MAX;
+            AccountManager.Instance.CurrentKid.state.InitGameStateModes();
+            AccountManager.Instance.CurrentKid.state.UpdateGameModeState(level, mode);
+            Do("tap Canvas/Home/" + mode + "Button");
+            Run(2);
+            Assert.Equal(level, ShapeAndColorGameManager.Instance.currentLevel);
+        }
+
+        /// <summary>Drags each shape of the level into its hole (those of the upper ground), until the book, the paywall or the next level comes.</summary>
+        public static void FinishLevel()
+        {
+            Run(1); // the level settles
+            ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
+            int level = game.currentLevel;
+            GameObject ground = new[] { "GroundOne", "GroundTwo" }.Select(Player.Commands.Find).OrderBy(g => -g.transform.position.y).First();
+            foreach (ObjectiveHole hole in ground.GetComponentsInChildren<ObjectiveHole>())
+            {
+                Shape shape = UnityEngine.Object.FindObjectsOfType<Shape>().First(s => s.OnGround && s.shape == hole.shape && s.color == hole.color);
+                Do("drag " + PathOf(shape.gameObject) + " " + PathOf(hole.gameObject));
+                Run(0.5f);
+            }
+            RunUntil(() => Find<RewardBookManager>().minigameIsActive || GameSceneInterfaceManager.Instance.IsPaywallActive() || game.currentLevel != level, 8);
+        }
+
+        /// <summary>The path the Player's commands know an object by ("#k" for the k-th of a name among its siblings).</summary>
+        public static string PathOf(GameObject go)
+        {
+            Transform parent = go.transform.parent;
+            var siblings = parent == null ? Player.Commands.Roots() : Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).gameObject).ToList();
+            int k = siblings.TakeWhile(s => s != go).Count(s => s.name == go.name) + 1;
+            return (parent == null ? "" : PathOf(parent.gameObject) + "/") + go.name + (k == 1 ? "" : "#" + k);
         }
 
         /// <summary>The grown-ups' gate (the scene's MenuEquation) answered on its keys: the product of its two numbers, or a wrong one.</summary>

@@ -88,7 +88,7 @@ namespace Tests
             Play.Launch();
             OpenPracticeMenu();
             Random.InitState(8);
-            Play.Do("tap " + Path(Cards().First(c => c.associatedShape == ShapeType.Circle)));
+            Play.Do("tap " + Play.PathOf(Cards().First(c => c.associatedShape == ShapeType.Circle).gameObject));
             Play.Run(1);
             Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
             int[] holes = { 1, 2, 2, 2, 3 };
@@ -116,7 +116,7 @@ namespace Tests
             OpenPracticeMenu();
             Play.Do("tap " + Menu + "/ColorsTab");
             Random.InitState(8);
-            Play.Do("tap " + Path(Cards().First(c => c.associatedPracticeMode == PracticeMode.Color && c.associatedColor == ShapeColor.Yellow)) + "/PlayButton");
+            Play.Do("tap " + Play.PathOf(Cards().First(c => c.associatedPracticeMode == PracticeMode.Color && c.associatedColor == ShapeColor.Yellow).gameObject) + "/PlayButton");
             Play.Run(1);
             for (int level = 0; level < 5; level++)
             {
@@ -162,12 +162,6 @@ namespace Tests
         private static string Acquisition(string item)
         {
             return Cards().First(c => Item(c) == item).transform.Find("Acquisition").GetComponent<Text>().text;
-        }
-
-        private static string Path(Component c)
-        {
-            Transform t = c.transform;
-            return Menu + "/" + t.parent.parent.name + "/Container/Notion(Clone)" + (t.GetSiblingIndex() == 0 ? "" : "#" + (t.GetSiblingIndex() + 1));
         }
 
         /// <summary>The holes of the level being played: those on the upper ground.</summary>

@@ -22,13 +22,13 @@ namespace Tests
         [Fact]
         public void PaywallFollowsTheLastFreeLevelAndCloseRestartsFromLevelOneSaved()
         {
-            StartShapes(GameLogicConstants.MaxFreePlayLevelNumber - 1);
-            CompleteLevel();
+            Play.Enter(GameModes.Shapes, GameLogicConstants.MaxFreePlayLevelNumber - 1);
+            Play.FinishLevel();
             Play.Run(5);
             Assert.False(Interface.IsPaywallActive());
             Assert.Equal(GameLogicConstants.MaxFreePlayLevelNumber, Game.currentLevel);
 
-            CompleteLevel();
+            Play.FinishLevel();
             Play.Run(1);
             Assert.True(Interface.IsPaywallActive() && Interface.purchaseModeActive);
             Assert.Contains("Price \"" + StoreStandIn.localizedPriceString + "\"", Play.Do("show " + Wall));
@@ -146,46 +146,12 @@ namespace Tests
         private static ShapeAndColorGameManager Game { get { return ShapeAndColorGameManager.Instance; } }
         private static GameSceneInterfaceManager Interface { get { return GameSceneInterfaceManager.Instance; } }
 
-        /// <summary>A new user whose kid is saved at that Shapes level (rewards off), in the game.</summary>
-        private static void StartShapes(int level)
-        {
-            Play.Launch();
-            AccountManager.Instance.user.levelsBetweenRewards = ContentMenuSettings.PENGUIN_FREQUENCY_MAX;
-            AccountManager.Instance.CurrentKid.state.InitGameStateModes();
-            AccountManager.Instance.CurrentKid.state.UpdateGameModeState(level, GameModes.Shapes);
-            Play.Do("tap Canvas/Home/ShapesButton");
-            Play.Run(3);
-            Assert.Equal(level, Game.currentLevel);
-        }
-
         private static void ReachPaywall()
         {
-            StartShapes(GameLogicConstants.MaxFreePlayLevelNumber);
-            CompleteLevel();
+            Play.Enter(GameModes.Shapes, GameLogicConstants.MaxFreePlayLevelNumber);
+            Play.FinishLevel();
             Play.Run(1);
             Assert.True(Interface.IsPaywallActive());
-        }
-
-        /// <summary>Drags each shape of the current ground's level into its hole.</summary>
-        private static void CompleteLevel()
-        {
-            float top = Object.FindObjectsOfType<GroundColliderManager>().Max(g => g.transform.position.y);
-            foreach (ObjectiveHole hole in Object.FindObjectsOfType<ObjectiveHole>().Where(h => h.transform.parent.position.y == top).ToList())
-            {
-                Shape shape = Object.FindObjectsOfType<Shape>().First(s => s.shape == hole.shape && s.color == hole.color && Mathf.Abs(s.transform.position.y - top) < 5f);
-                Play.Do("drag " + PathOf(shape.gameObject) + " " + PathOf(hole.gameObject));
-                Play.Run(1);
-            }
-        }
-
-        /// <summary>The path the Player's commands name the object by.</summary>
-        private static string PathOf(GameObject go)
-        {
-            Transform parent = go.transform.parent;
-            List<GameObject> siblings = parent == null ? Player.Commands.Roots() : Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).gameObject).ToList();
-            int before = siblings.Take(siblings.IndexOf(go)).Count(o => o.name == go.name);
-            string name = before == 0 ? go.name : go.name + "#" + (before + 1);
-            return parent == null ? name : PathOf(parent.gameObject) + "/" + name;
         }
     }
 }

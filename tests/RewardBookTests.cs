@@ -72,7 +72,7 @@ namespace Tests
             Assert.True(Book().minigameIsActive && animator.triggers.Contains("Start"));
             Play.RunUntil(() => game.currentLevel == 1, 2);
 
-            FinishLevel(); // the next book, untouched
+            Play.FinishLevel(); // the next book, untouched
             Play.Run(5f);
             Assert.Single(animator.triggers, t => t == "Start");
             Play.RunUntil(() => game.currentLevel == 2, 7);
@@ -84,15 +84,15 @@ namespace Tests
         {
             Play.Launch();
             UnityEngine.Random.InitState(7);
-            Buy();
+            Play.Buy();
             Play.Do("tap Canvas/Home/ShapesButton");
             Play.Run(1);
             ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
             // The level before the last: the next level loaded is the mode's last one.
             game.currentLevel = Resources.Load<LevelList>("Levels/ShapeLevels").levelList.Count - 2;
-            FinishLevel();
+            Play.FinishLevel();
             Assert.False(Book().minigameIsActive);
-            FinishLevel();
+            Play.FinishLevel();
             Assert.True(Book().minigameIsActive);
             Assert.IsType<FinalPenguinsController>(Assert.Single(Object.FindObjectsOfType<AbstractMinigameController>()));
             Play.Run(8); // waits for a touch
@@ -115,9 +115,9 @@ namespace Tests
             Assert.Equal("2", Frequency("FrequencyMinus", 1));
             Play.Do("tap Canvas/Home/ShapesButton");
             Play.Run(1);
-            FinishLevel();
+            Play.FinishLevel();
             Assert.False(Book().minigameIsActive);
-            FinishLevel();
+            Play.FinishLevel();
             Assert.True(Book().minigameIsActive);
 
             Play.Relaunch(); // back at the second level
@@ -127,7 +127,7 @@ namespace Tests
             Play.Run(1);
             Assert.Null(Player.Commands.Find("RewardBook/PressIndicator"));
             ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
-            FinishLevel();
+            Play.FinishLevel();
             Assert.False(Book().minigameIsActive);
             Assert.Equal(2, game.currentLevel);
         }
@@ -149,7 +149,7 @@ namespace Tests
             }
             // Twice: the manager never picks the same index two books in a row.
             pages.SetValue(Book(), new[] { page, page });
-            FinishLevel();
+            Play.FinishLevel();
             Assert.True(Book().minigameIsActive && page.gameObject.activeInHierarchy);
             return ShapeAndColorGameManager.Instance;
         }
@@ -157,31 +157,6 @@ namespace Tests
         private static RewardBookManager Book()
         {
             return Play.Find<RewardBookManager>();
-        }
-
-        /// <summary>Drags each shape of the level into its hole (those of the upper ground), until the book opens or the next level starts.</summary>
-        private static void FinishLevel()
-        {
-            Play.Run(1); // the level settles
-            ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
-            int level = game.currentLevel;
-            GameObject ground = new[] { "GroundOne", "GroundTwo" }.Select(Player.Commands.Find).OrderBy(g => -g.transform.position.y).First();
-            foreach (ObjectiveHole hole in ground.GetComponentsInChildren<ObjectiveHole>())
-            {
-                Shape shape = Object.FindObjectsOfType<Shape>().First(s => s.OnGround && s.shape == hole.shape && s.color == hole.color);
-                Play.Do("drag " + Path(shape.gameObject) + " " + Path(hole.gameObject));
-                Play.Run(0.5f);
-            }
-            Play.RunUntil(() => Book().minigameIsActive || game.currentLevel != level, 8);
-        }
-
-        /// <summary>The path the commands know an object by ("#k" for the k-th of a name among its siblings).</summary>
-        private static string Path(GameObject go)
-        {
-            Transform parent = go.transform.parent;
-            var siblings = parent == null ? Player.Commands.Roots() : Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).gameObject).ToList();
-            int k = siblings.TakeWhile(s => s != go).Count(s => s.name == go.name) + 1;
-            return (parent == null ? "" : Path(parent.gameObject) + "/") + go.name + (k == 1 ? "" : "#" + k);
         }
 
         /// <summary>Through the parents' gate to the settings: taps the frequency button n times; returns the label.</summary>
@@ -205,11 +180,5 @@ namespace Tests
             return label;
         }
 
-        /// <summary>The full version bought from the home screen, and kept.</summary>
-        private static void Buy()
-        {
-            Play.Buy();
-            Assert.True(AccountManager.Instance.InApp());
-        }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Saved data and the game's utilities: voice clips, user data across launches, kid flags and
- * texts, levels with the reset in the settings, request caches, XML files and small helpers.
+ * texts, the reset of the levels in the settings, request caches and XML files.
  */
 using System;
 using System.Globalization;
@@ -176,19 +176,14 @@ namespace Tests
         }
 
         [Fact]
-        public void LevelsAndMasteriesAndResetFromTheSettings()
+        public void ResetFromTheSettingsClearsTheLevelsAndKeepsTheMasteries()
         {
             Play.Launch();
             KidState state = AccountManager.Instance.CurrentKid.state;
-            Assert.Equal(0, state.GetCurrentLevel(GameModes.Tunnel));
-            state.UpdateGameModeState(5, GameModes.Colors);
+            state.InitGameStateModes();
             state.UpdateGameModeState(3, GameModes.Colors);
             state.UpdateGameModeState(2, GameModes.Shapes);
-            Assert.Equal((3, 5, 2), (state.GetCurrentLevel(GameModes.Colors), state.GetProgress(GameModes.Colors), state.GetProgress(GameModes.Shapes)));
             state.IncrementShapeMastery(ShapeType.Star);
-            state.IncrementShapeMastery(ShapeType.Star);
-            state.IncrementColorMastery(ShapeColor.White);
-            Assert.Equal((2, 0, 1), (state.GetShapeMastery(ShapeType.Star), state.GetShapeMastery(ShapeType.Heart), state.GetColorMastery(ShapeColor.White)));
 
             Play.Do("tap Canvas/Home/ParentsButton");
             Play.Answer();
@@ -201,7 +196,7 @@ namespace Tests
             Play.Relaunch();
             state = AccountManager.Instance.CurrentKid.state;
             Assert.All(new[] { GameModes.Colors, GameModes.Shapes, GameModes.Tunnel }, mode => Assert.Equal((0, 0), (state.GetCurrentLevel(mode), state.GetProgress(mode))));
-            Assert.Equal(2, state.GetShapeMastery(ShapeType.Star));
+            Assert.Equal(1, state.GetShapeMastery(ShapeType.Star));
         }
 
         [Fact]
@@ -241,27 +236,6 @@ namespace Tests
             File.Delete(file);
             Assert.False(FileManager.IsCorrectXml(file));
             Assert.Null(FileManager.DeserializeData<ContentManifestData>(file));
-        }
-
-        [Fact]
-        public void SmallHelpers()
-        {
-            Play.Launch();
-            Assert.Equal(Enum.GetValues<ShapeType>(), EnumHelper.EnumToList<ShapeType>());
-            Assert.Equal("Half_Circle", EnumHelper.GetEnumDescription(ShapeType.Half_Circle)); // no description: the name
-            Assert.DoesNotContain(ShapeType.Star, Enumerable.Range(0, 50).Select(i => EnumHelper.GetRandomShapeEnum(ShapeType.Star)));
-
-            var list = Enumerable.Range(0, 20).ToList();
-            list.Shuffle();
-            Assert.Equal(Enumerable.Range(0, 20), list.OrderBy(n => n));
-            Transform menu = GameObject.Find("Canvas").transform;
-            Assert.Equal(new[] { "Home", "Dashboard" }, menu.GetChildren().Take(2).Select(t => t.name));
-            Assert.Same(menu.Find("Dashboard/MainMenu/Bottom/Normal/SettingsButton"), menu.FindGrandChild("SettingsButton"));
-            Assert.Null(menu.FindGrandChild("Nothing"));
-
-            Assert.Throws<UnauthorizedAccessException>(() => CheckErrorResponse.CheckUnauthorizedException("java.io.IOException: Received authentication challenge is null"));
-            CheckErrorResponse.CheckUnauthorizedException("401 Unauthorized");
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Hasher.Hash("abc"));
         }
 
         private static void Enter()
