@@ -209,7 +209,7 @@ namespace Tests
 
             AccountManager.Instance.user.token = "unknown"; // the server refuses it: kept to retry
             RequestManager.Instance.RequestEventLaunchGame(null);
-            Play.RunUntil(() => CacheRequestManager.Instance.GetCacheRequests() != null, 5);
+            Play.RunUntil(() => CacheRequestManager.Instance.GetCacheRequests() != null, 30); // the first request of a run is slow to start
             Assert.Equal(TypeTask.TASK_EVENTS, CacheRequestManager.Instance.GetCacheRequests().tasks.Single().TypeTask());
 
             CacheRequestManager.Instance.EraseCacheRequest();
