@@ -1,7 +1,7 @@
 /*
  * Playing a level: each shape dragged into the hole of its shape and colour with the typed commands,
  * the next level, the saved level and mastery, wrong drops, each mode's mastery, the last level,
- * moving, exploding, fake and random shapes. The finger's helpers (Swipe, Route, Lift) are in MachineTests.
+ * moving, exploding, fake and random shapes. The finger's helpers are in Play.
  */
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.MachineTests;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -77,7 +77,7 @@ namespace Tests
         {
             Play.Enter(GameModes.Shapes, 0);
             ShapeColor color = Shapes().Single().color;
-            Solve();
+            FinishLevel();
             KidState kid = AccountManager.Instance.CurrentKid.state;
             Assert.Equal((1, 0), (kid.GetShapeMastery(ShapeType.Circle), kid.GetColorMastery(color)));
             Play.Do("tap Canvas/HomeButton");
@@ -91,7 +91,7 @@ namespace Tests
         {
             Play.Enter(GameModes.Colors, 12, true); // a white circle and two of four random hearts
             Assert.Equal(3, Holes().Count);
-            Solve();
+            FinishLevel();
             Assert.Equal(13, AccountManager.Instance.CurrentKid.state.GetCurrentLevel(GameModes.Colors));
             Play.Do("tap Canvas/HomeButton");
             Play.Run(1);
@@ -138,47 +138,6 @@ namespace Tests
         private static XElement Saved()
         {
             return XDocument.Load(ConstantPath.PATH_USER_DATA).Root.Element("currentKid").Element("state");
-        }
-
-        /// <summary>Plays the level to its end, each hole getting the shape of its shape and colour (again if it came back).</summary>
-        internal static void Solve()
-        {
-            ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
-            int level = game.currentLevel;
-            for (int i = 0; i < 12 && Holes().Any(h => !h.holeCompleted); i++)
-            {
-                ObjectiveHole hole = Holes().First(h => !h.holeCompleted);
-                Shape shape = Shapes().FirstOrDefault(s => s.shape == hole.shape && s.color == hole.color);
-                if (shape != null)
-                {
-                    Drag(shape, hole);
-                }
-                Play.Run(1);
-            }
-            Play.RunUntil(() => game.currentLevel != level, 5);
-            Play.Run(1);
-        }
-
-        /// <summary>The ground of the level being played: the upper one.</summary>
-        internal static GameObject Ground()
-        {
-            return new[] { "GroundOne", "GroundTwo" }.Select(Player.Commands.Find).OrderBy(g => -g.transform.position.y).First();
-        }
-
-        internal static List<ObjectiveHole> Holes()
-        {
-            return Ground().GetComponentsInChildren<ObjectiveHole>().ToList();
-        }
-
-        internal static List<Shape> Shapes()
-        {
-            return UnityEngine.Object.FindObjectsOfType<Shape>().Where(s => s.OnGround && Mathf.Abs(s.transform.position.y - Ground().transform.position.y) < 2f).ToList();
-        }
-
-        /// <summary>Drags a shape onto a target, by a side when machines, shapes or holes of its shape in another colour are in the way.</summary>
-        internal static string Drag(Shape shape, Component target)
-        {
-            return Swipe(shape, Route(shape, target.transform.position, target.transform)) + Lift();
         }
     }
 }

@@ -1,8 +1,7 @@
 /*
  * Machines in a level: a shape machine section turns a shape into its own type and lights up, a
  * colour machine section gives its colour and the two mixable ones their mix, and the help arrow of
- * the first machine level, all by pushing shapes with the finger: the finger's helpers are here
- * (LevelTests' Drag uses them), the level's in LevelTests.
+ * the first machine level, all by pushing shapes with the finger (the finger's helpers are in Play).
  */
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Tests.LevelTests;
+using static Tests.Play;
 using Object = UnityEngine.Object;
 
 namespace Tests
@@ -66,7 +65,8 @@ namespace Tests
         public void FirstMachineLevelShowsTheHelpArrowUntilAMachineChangesAShape()
         {
             Play.Enter(GameModes.Colors, 3);
-            Solve();
+            FinishLevel();
+            Play.Run(1); // the next level's shapes land
             GameObject arrow = Player.Commands.Find("HelpArrow(Clone)");
             Assert.True(arrow != null && arrow.activeInHierarchy);
             Play.Run(0.5f);
@@ -78,60 +78,6 @@ namespace Tests
             Through(yellow, Object.FindObjectsOfType<ColorMachineSection>().Single(c => c.sectionColor == ShapeColor.Red).transform);
             Assert.Equal(ShapeColor.Red, yellow.color);
             Assert.True(arrow == null);
-        }
-
-        /// <summary>The points a finger goes through to bring a shape to a place: straight, or by one side within the walls,
-        /// away from machines, other shapes and holes of its shape in another colour.</summary>
-        internal static Vector3[] Route(Shape shape, Vector3 to, params Transform[] targets)
-        {
-            Vector3 from = shape.transform.position;
-            List<Vector3> obstacles = Holes().Where(h => h.shape == shape.shape && h.color != shape.color).Select(h => h.transform)
-                .Concat(Object.FindObjectsOfType<MonoBehaviour>().Where(m => m is ColorMachineSection || m is ShapeMachineTransformer || (m is Shape && m != shape && Shapes().Contains(m))).Select(m => m.transform))
-                .Where(t => !targets.Contains(t)).Select(t => t.position).ToList();
-            Func<Vector3[], float> room = points => points.Zip(points.Skip(1), (a, b) => obstacles.Select(p => Distance(p, a, b)).DefaultIfEmpty(9f).Min()).Min();
-            Vector3 side = Vector3.Cross(to - from, Vector3.up).normalized;
-            Bounds ground = Ground().GetComponentInChildren<Collider>().bounds;
-            ground.extents -= Vector3.one; // within the walls
-            return new[] { 0f, 2f, -2f, 3.5f, -3.5f, 5f, -5f, 7f, -7f }.Select(k => k == 0f ? new[] { from, to } : new[] { from, ground.ClosestPoint((from + to) / 2f + side * k), to })
-                .OrderByDescending(r => Mathf.Min(room(r), 2.5f) - r.Length * 0.01f).First().Skip(1).ToArray();
-        }
-
-        /// <summary>A finger pressed on the shape and moved through each point, ten frames a leg.</summary>
-        internal static string Swipe(Shape shape, params Vector3[] points)
-        {
-            Vector3 from = shape.transform.position;
-            string said = Play.Do(Point("press", from));
-            foreach (Vector3 to in points)
-            {
-                for (int i = 1; i <= 10; i++)
-                {
-                    said += Play.Do(Point("move", Vector3.Lerp(from, to, i / 10f)));
-                }
-                said += Play.Do("wait 0.3"); // the shape catches up before the finger turns
-                from = to;
-            }
-            return said;
-        }
-
-        /// <summary>The finger held still a moment (the shape catches up), then lifted.</summary>
-        internal static string Lift()
-        {
-            return Play.Do("wait 0.1") + Play.Do("release") + Play.Do("wait 0.1");
-        }
-
-        private static string Point(string command, Vector3 world)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(world);
-            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, p.x, p.y);
-        }
-
-        /// <summary>Distance on the ground from p to the segment a-b.</summary>
-        internal static float Distance(Vector3 p, Vector3 a, Vector3 b)
-        {
-            Vector3 ab = b - a;
-            Vector3 d = a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / Mathf.Max(ab.sqrMagnitude, 1e-6f)) - p;
-            d.y = 0f;
-            return d.magnitude;
         }
 
         private static bool Lit(ShapeMachineTransformer section)

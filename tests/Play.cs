@@ -2,9 +2,12 @@
  * Test harness: the data folder is a fresh temporary folder, set before any game class is touched
  * (ConstantPath reads it once) and emptied before each launch; the account server stand-in runs
  * in-process on a free loopback port; the game runs through the Player's scenes and commands,
- * one test at a time.
+ * one test at a time. The helpers the tests share are here: the gate's answer, buying, entering a
+ * mode, finishing a level, the finger's moves and the paths the commands name objects by.
  */
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -15,6 +18,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -131,18 +135,22 @@ namespace Tests
             Assert.Equal(level, ShapeAndColorGameManager.Instance.currentLevel);
         }
 
-        /// <summary>Drags each shape of the level into its hole (those of the upper ground), until the book, the paywall or the next level comes.</summary>
+        /// <summary>Plays the level to its end, each hole getting the shape of its shape and colour (again if it came back),
+        /// until the book, the paywall or the next level comes.</summary>
         public static void FinishLevel()
         {
             Run(1); // the level settles
             ShapeAndColorGameManager game = ShapeAndColorGameManager.Instance;
             int level = game.currentLevel;
-            GameObject ground = new[] { "GroundOne", "GroundTwo" }.Select(Player.Commands.Find).OrderBy(g => -g.transform.position.y).First();
-            foreach (ObjectiveHole hole in ground.GetComponentsInChildren<ObjectiveHole>())
+            for (int i = 0; i < 12 && Holes().Any(h => !h.holeCompleted); i++)
             {
-                Shape shape = UnityEngine.Object.FindObjectsOfType<Shape>().First(s => s.OnGround && s.shape == hole.shape && s.color == hole.color);
-                Do("drag " + PathOf(shape.gameObject) + " " + PathOf(hole.gameObject));
-                Run(0.5f);
+                ObjectiveHole hole = Holes().First(h => !h.holeCompleted);
+                Shape shape = Shapes().FirstOrDefault(s => s.shape == hole.shape && s.color == hole.color);
+                if (shape != null)
+                {
+                    Drag(shape, hole);
+                }
+                Run(1);
             }
             RunUntil(() => Find<RewardBookManager>().minigameIsActive || GameSceneInterfaceManager.Instance.IsPaywallActive() || game.currentLevel != level, 8);
         }
@@ -169,6 +177,81 @@ namespace Tests
         public static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>The ground of the level being played: the upper one.</summary>
+        public static GameObject Ground()
+        {
+            return new[] { "GroundOne", "GroundTwo" }.Select(Player.Commands.Find).OrderBy(g => -g.transform.position.y).First();
+        }
+
+        public static List<ObjectiveHole> Holes()
+        {
+            return Ground().GetComponentsInChildren<ObjectiveHole>().ToList();
+        }
+
+        public static List<Shape> Shapes()
+        {
+            return Object.FindObjectsOfType<Shape>().Where(s => s.OnGround && Mathf.Abs(s.transform.position.y - Ground().transform.position.y) < 2f).ToList();
+        }
+
+        /// <summary>Drags a shape onto a target, by a side when machines, shapes or holes of its shape in another colour are in the way.</summary>
+        public static string Drag(Shape shape, Component target)
+        {
+            return Swipe(shape, Route(shape, target.transform.position, target.transform)) + Lift();
+        }
+        /// <summary>The points a finger goes through to bring a shape to a place: straight, or by one side within the walls,
+        /// away from machines, other shapes and holes of its shape in another colour.</summary>
+        public static Vector3[] Route(Shape shape, Vector3 to, params Transform[] targets)
+        {
+            Vector3 from = shape.transform.position;
+            List<Vector3> obstacles = Holes().Where(h => h.shape == shape.shape && h.color != shape.color).Select(h => h.transform)
+                .Concat(Object.FindObjectsOfType<MonoBehaviour>().Where(m => m is ColorMachineSection || m is ShapeMachineTransformer || (m is Shape && m != shape && Shapes().Contains(m))).Select(m => m.transform))
+                .Where(t => !targets.Contains(t)).Select(t => t.position).ToList();
+            Func<Vector3[], float> room = points => points.Zip(points.Skip(1), (a, b) => obstacles.Select(p => Distance(p, a, b)).DefaultIfEmpty(9f).Min()).Min();
+            Vector3 side = Vector3.Cross(to - from, Vector3.up).normalized;
+            Bounds ground = Ground().GetComponentInChildren<Collider>().bounds;
+            ground.extents -= Vector3.one; // within the walls
+            return new[] { 0f, 2f, -2f, 3.5f, -3.5f, 5f, -5f, 7f, -7f }.Select(k => k == 0f ? new[] { from, to } : new[] { from, ground.ClosestPoint((from + to) / 2f + side * k), to })
+                .OrderByDescending(r => Mathf.Min(room(r), 2.5f) - r.Length * 0.01f).First().Skip(1).ToArray();
+        }
+
+        /// <summary>A finger pressed on the shape and moved through each point, ten frames a leg.</summary>
+        public static string Swipe(Shape shape, params Vector3[] points)
+        {
+            Vector3 from = shape.transform.position;
+            string said = Play.Do(Point("press", from));
+            foreach (Vector3 to in points)
+            {
+                for (int i = 1; i <= 10; i++)
+                {
+                    said += Play.Do(Point("move", Vector3.Lerp(from, to, i / 10f)));
+                }
+                said += Play.Do("wait 0.3"); // the shape catches up before the finger turns
+                from = to;
+            }
+            return said;
+        }
+
+        /// <summary>The finger held still a moment (the shape catches up), then lifted.</summary>
+        public static string Lift()
+        {
+            return Play.Do("wait 0.1") + Play.Do("release") + Play.Do("wait 0.1");
+        }
+
+        private static string Point(string command, Vector3 world)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(world);
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, p.x, p.y);
+        }
+
+        /// <summary>Distance on the ground from p to the segment a-b.</summary>
+        public static float Distance(Vector3 p, Vector3 a, Vector3 b)
+        {
+            Vector3 ab = b - a;
+            Vector3 d = a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / Mathf.Max(ab.sqrMagnitude, 1e-6f)) - p;
+            d.y = 0f;
+            return d.magnitude;
         }
 
         /// <summary>The game's static singletons (the process outlives a launch, the app would not).</summary>
