@@ -1,8 +1,8 @@
 /*
  * The queued runner of the requests, on the "TaskManager" GameObject that RequestManager finds or
  * creates. Tasks wait in RequestQueue and are sent one at a time, in order, through the
- * AsyncHttpRequest component it adds beside it; AsyncHttpRequest removes each task when its reply (or time
- * out) is in, and the next one starts. The object outlives scene loads so no reply is lost.
+ * AsyncHttpRequest component it adds beside it; AsyncHttpRequest removes each task when its reply
+ * (or time out) is in, and the next one starts. The object outlives scene loads so no reply is lost.
  */
 using UnityEngine;
 

@@ -3,13 +3,11 @@
  * the next level, the saved level and mastery, wrong drops, each mode's mastery, the last level,
  * moving, exploding, fake and random shapes. The finger's helpers are in Play.
  */
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using static Tests.Play;
 

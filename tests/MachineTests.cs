@@ -3,9 +3,6 @@
  * colour machine section gives its colour and the two mixable ones their mix, and the help arrow of
  * the first machine level, all by pushing shapes with the finger (the finger's helpers are in Play).
  */
-using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;

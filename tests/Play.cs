@@ -200,6 +200,7 @@ namespace Tests
         {
             return Swipe(shape, Route(shape, target.transform.position, target.transform)) + Lift();
         }
+
         /// <summary>The points a finger goes through to bring a shape to a place: straight, or by one side within the walls,
         /// away from machines, other shapes and holes of its shape in another colour.</summary>
         public static Vector3[] Route(Shape shape, Vector3 to, params Transform[] targets)
@@ -220,14 +221,14 @@ namespace Tests
         public static string Swipe(Shape shape, params Vector3[] points)
         {
             Vector3 from = shape.transform.position;
-            string said = Play.Do(Point("press", from));
+            string said = Do(Point("press", from));
             foreach (Vector3 to in points)
             {
                 for (int i = 1; i <= 10; i++)
                 {
-                    said += Play.Do(Point("move", Vector3.Lerp(from, to, i / 10f)));
+                    said += Do(Point("move", Vector3.Lerp(from, to, i / 10f)));
                 }
-                said += Play.Do("wait 0.3"); // the shape catches up before the finger turns
+                said += Do("wait 0.3"); // the shape catches up before the finger turns
                 from = to;
             }
             return said;
@@ -236,10 +237,11 @@ namespace Tests
         /// <summary>The finger held still a moment (the shape catches up), then lifted.</summary>
         public static string Lift()
         {
-            return Play.Do("wait 0.1") + Play.Do("release") + Play.Do("wait 0.1");
+            return Do("wait 0.1") + Do("release") + Do("wait 0.1");
         }
 
-        private static string Point(string command, Vector3 world)
+        /// <summary>A finger command ("press", "move") at the screen point of a place on the ground.</summary>
+        public static string Point(string command, Vector3 world)
         {
             Vector3 p = Camera.main.WorldToScreenPoint(world);
             return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, p.x, p.y);

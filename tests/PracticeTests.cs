@@ -9,6 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
@@ -164,13 +165,6 @@ namespace Tests
             return Cards().First(c => Item(c) == item).transform.Find("Acquisition").GetComponent<Text>().text;
         }
 
-        /// <summary>The holes of the level being played: those on the upper ground.</summary>
-        private static List<ObjectiveHole> Holes()
-        {
-            GameObject ground = new[] { "GroundOne", "GroundTwo" }.Select(GameObject.Find).OrderBy(g => -g.transform.position.y).First();
-            return ground.GetComponentsInChildren<ObjectiveHole>().ToList();
-        }
-
         private static List<Shape> Shapes()
         {
             return Object.FindObjectsOfType<Shape>().ToList();
@@ -198,12 +192,12 @@ namespace Tests
                         break;
                     }
                 }
-                Finger("press", from);
+                Play.Do(Point("press", from));
                 foreach (Vector3 point in points)
                 {
                     for (int i = 1; i <= 10; i++)
                     {
-                        Finger("move", Vector3.Lerp(from, point, i / 10f));
+                        Play.Do(Point("move", Vector3.Lerp(from, point, i / 10f)));
                     }
                     from = point;
                 }
@@ -211,12 +205,6 @@ namespace Tests
                 Play.Run(1.5f);
             }
             Play.RunUntil(() => SceneManager.GetActiveScene().name != "GameScene" || Play.Find<ShapeAndColorGameManager>().currentLevel != level, 15);
-        }
-
-        private static void Finger(string command, Vector3 world)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(world);
-            Play.Do(command + " " + (int)p.x + " " + (int)p.y);
         }
     }
 }

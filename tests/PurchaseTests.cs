@@ -3,11 +3,9 @@
  * store stand-in's declined purchase in game and in the main menu, and an approved purchase (test
  * code only) that unlocks the full version for good.
  */
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
