@@ -65,6 +65,10 @@ public class AbstractMinigameController : MonoBehaviour
 		{
 			StartCoroutine(FadeOutMusicCoroutine());
 		}
+		else
+		{
+			ambianceWaterSound.Stop();
+		}
 	}
 
 	private IEnumerator FadeOutMusicCoroutine(float timeTillMute = 1.5f)

@@ -254,6 +254,7 @@ public class AudioDispatcher : MonoBehaviour
             // switch for English by default
             shapeAudios = Resources.Load<AudioList>("SpokenSoundLists/EnglishShapes");
             colorAudios = Resources.Load<AudioList>("SpokenSoundLists/EnglishColors");
+            compositeAudios = null;
         }
     }
 
@@ -273,11 +274,11 @@ public class AudioDispatcher : MonoBehaviour
 
             DispatchColorAudio(shapeColor);
         }
-        else if (TranslationManager.Instance.GetLanguageCode() == "en")
+        else if (TranslationManager.Instance.GetLanguageCode() == "en" || compositeAudios == null)
         {
             DispatchColorAudio(shapeColor);
 
-            yield return Yielders.Get(shapeAudios.audios[(int)shapeType].length + 0.03f); // 0.03f is an empiric result
+            yield return Yielders.Get(colorAudios.audios[(int)shapeColor].length + 0.03f); // 0.03f is an empiric result
 
             DispatchShapeAudio(shapeType);
         }

@@ -21,8 +21,9 @@ public class ConveyorBelt : MonoBehaviour {
         }
     }
 	
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step
+	void FixedUpdate () {
+        objectsRigidBodiesOnConveyor.RemoveAll(body => body == null);
         foreach (Rigidbody body in objectsRigidBodiesOnConveyor)
         {
             body.AddForce(1500f, 0f, 0f);

@@ -10,8 +10,6 @@ public class DisableForPlatform : MonoBehaviour
 
     void Awake()
     {
-        Disable();
-
         if (Application.platform == RuntimePlatform.Android && disableIfAndroid)
         {
             Disable();

@@ -79,6 +79,11 @@ public class FileManager
         {
             return tmp;
         }
+        catch (InvalidOperationException exception) when (exception.InnerException is XmlException)
+        {
+            // The serializer wraps the parse error of a malformed file.
+            return tmp;
+        }
         catch (IsolatedStorageException)
         {
             return tmp;
@@ -181,7 +186,7 @@ public class FileManager
             Debug.Log(clip.name + " : length " + clip.length + " samples " + clip.samples);
         }
 
-        float[] samp = new float[clip.samples];
+        float[] samp = new float[clip.samples * clip.channels];
         if (DEBUG)
         {
             bool isAllZero = true;
@@ -210,16 +215,16 @@ public class FileManager
     /// <summary>
     /// Min is a fraction of the loudest absolute sample, not an absolute level, and padding is in
     /// seconds, converted to a sample count. For example, min 0.1 with a peak of 0.8 gives a
-    /// threshold of 0.08, and padding 0.1 at 44100 Hz keeps 4410 extra samples around the loud
-    /// section. The list passed in is trimmed in place and then copied into a new clip named
-    /// TempClip.
+    /// threshold of 0.08, and padding 0.1 at 44100 Hz keeps 4410 extra samples of each channel
+    /// around the loud section. The list holds the channels interleaved and is cut at whole frames.
+    /// It is trimmed in place and then copied into a new clip named TempClip.
     /// </summary>
     public static AudioClip TrimSilence(List<float> samples, float min, float padding, int channels, int hz, bool _3D, bool stream)
     {
         int samplecount=0;
 
         float maxVol = 0f;
-        int NumberSamplesToPadd = (int)(hz * padding);
+        int NumberSamplesToPadd = (int)(hz * padding) * channels;
 
         for (samplecount = 0; samplecount < samples.Count; ++samplecount)
         {
@@ -249,7 +254,7 @@ public class FileManager
         // Backs the start up by the padding and clamps it at zero. If no sample exceeds the
         // threshold, as with all-zero input whose threshold is 0, the scan ends at Count, and only
         // the last padding-length samples survive this cut.
-        samplecount -= NumberSamplesToPadd;
+        samplecount -= samplecount % channels + NumberSamplesToPadd;
         if (samplecount < 0) samplecount = 0;
 
         samples.RemoveRange(0, samplecount);
@@ -273,7 +278,7 @@ public class FileManager
         // negative count.
         if (samplecount < samples.Count - 1)
         {
-            int tmp = samplecount + 1;
+            int tmp = samplecount + channels - samplecount % channels;
             tmp += NumberSamplesToPadd;
             if (tmp > samples.Count) tmp = samples.Count;
             samples.RemoveRange(tmp, samples.Count - tmp);
@@ -284,7 +289,7 @@ public class FileManager
             Debug.Log("Samples count :" + samples.Count);
         }
 
-        AudioClip clip = AudioClip.Create("TempClip", samples.Count, channels, hz, _3D, stream);
+        AudioClip clip = AudioClip.Create("TempClip", samples.Count / channels, channels, hz, _3D, stream);
 
         clip.SetData(samples.ToArray(), 0);
         return clip;
@@ -369,7 +374,7 @@ public class FileManager
     private static void ConvertAndWrite(FileStream fileStream, AudioClip clip)
     {
 
-        float[] samples = new float[clip.samples];
+        float[] samples = new float[clip.samples * clip.channels];
 
         clip.GetData(samples, 0);
 

@@ -14,10 +14,10 @@ public class IcebergMovement : MonoBehaviour
 	void Start () 
     {
         icebergRectTransform = GetComponent<RectTransform>();
-        SlideIn();
 
         targetPosition = icebergRectTransform.gameObject.transform.position;
         targetPosition.x += 1000;
+        SlideIn();
 	}
 
     public void SlideIn()

@@ -68,11 +68,12 @@ public class MoreAppsIcon : MonoBehaviour
 
 		if (www.error == null)
 		{
-			GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+			Texture2D texture = www.texture;
+			GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 			iTween.MoveTo(parentPanel, parentPos, 1.0f);
 
 			// Write image to disk
-			byte[] bytes = www.texture.EncodeToPNG();
+			byte[] bytes = texture.EncodeToPNG();
 			File.WriteAllBytes(Application.persistentDataPath + "/MoreApps.png", bytes);
 			PlayerPrefs.SetString("MoreAppsIcon", url);
 			PlayerPrefs.Save();

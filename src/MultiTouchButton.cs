@@ -8,7 +8,7 @@ public class MultiTouchButton : MultiTouchObject
 
     public void AddObserverOnClicked(StatusUpdateOnClicked methode)
     {
-        OnClickComplete = methode.Invoke;
+        OnClickComplete += methode.Invoke;
     }
 
     private Vector3 posOnTouchDown;

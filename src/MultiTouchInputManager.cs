@@ -133,6 +133,8 @@ public class MultiTouchInputManager : MonoBehaviour
 
     private void TouchDown(Vector2 pScreenPos, int pFingerId)
     {
+        // A finger going down is a new touch: what it touched before is over.
+        touchedObjects.Remove(pFingerId);
         MultiTouchObject foundObject = null;
         int maxSortingOrder = 0;
         
@@ -185,7 +187,7 @@ public class MultiTouchInputManager : MonoBehaviour
 
                                         if (r1 == null)
                                         {
-                                            return 1;
+                                            return r2 == null ? 0 : 1;
                                         }
                                         if (r2 == null)
                                         {

@@ -8,21 +8,21 @@ public class MultiTouchObject : MonoBehaviour
     public event StatusUpdateOnDown OnDown;
     public void AddObserverDownComplete(StatusUpdateOnDown methode)
     {
-        OnDown = methode.Invoke;
+        OnDown += methode.Invoke;
     }
 
     public delegate void StatusUpdateOnPress(MultiTouchObject pObject);
     public event StatusUpdateOnPress OnPress;
     public void AddObserverPress(StatusUpdateOnPress methode)
     {
-        OnPress = methode.Invoke;
+        OnPress += methode.Invoke;
     }
 
     public delegate void StatusUpdateOnUp(MultiTouchObject pObject);
     public event StatusUpdateOnUp OnUp;
     public void AddObserverUpComplete(StatusUpdateOnUp methode)
     {
-        OnUp = methode.Invoke;
+        OnUp += methode.Invoke;
     }
 
     private int currentFingerId;

@@ -183,7 +183,7 @@ public class PracticeModeManager : MonoBehaviour
         levelData.shapeList.Add(shapeData);
 
         shapeData = new ShapeData();
-        shapeData.shape = EnumHelper.GetRandomShapeEnum();
+        shapeData.shape = EnumHelper.GetRandomShapeEnum(levelData.shapeList[0].shape);
         shapeData.colors.Add(shapeColor);
         levelData.shapeList.Add(shapeData);
 
@@ -196,7 +196,7 @@ public class PracticeModeManager : MonoBehaviour
         levelData.shapeList.Add(shapeData);
 
         shapeData = new ShapeData();
-        shapeData.shape = EnumHelper.GetRandomShapeEnum();
+        shapeData.shape = EnumHelper.GetRandomShapeEnum(levelData.shapeList[0].shape);
         shapeData.colors.Add(shapeColor);
         levelData.shapeList.Add(shapeData);
 
@@ -215,7 +215,7 @@ public class PracticeModeManager : MonoBehaviour
         levelData.shapeList.Add(shapeData);
 
         shapeData = new ShapeData();
-        shapeData.shape = EnumHelper.GetRandomShapeEnum();
+        shapeData.shape = EnumHelper.GetRandomShapeEnum(levelData.shapeList[0].shape);
         shapeData.colors.Add(shapeColor);
         levelData.shapeList.Add(shapeData);
 
@@ -240,12 +240,16 @@ public class PracticeModeManager : MonoBehaviour
         levelData.shapeList.Add(shapeData);
 
         shapeData = new ShapeData();
-        shapeData.shape = EnumHelper.GetRandomShapeEnum();
+        shapeData.shape = EnumHelper.GetRandomShapeEnum(levelData.shapeList[0].shape);
         shapeData.colors.Add(shapeColor);
         levelData.shapeList.Add(shapeData);
 
         shapeData = new ShapeData();
-        shapeData.shape = EnumHelper.GetRandomShapeEnum();
+        do
+        {
+            shapeData.shape = EnumHelper.GetRandomShapeEnum(levelData.shapeList[0].shape);
+        }
+        while (shapeData.shape == levelData.shapeList[1].shape);
         shapeData.colors.Add(shapeColor);
         levelData.shapeList.Add(shapeData);
 

@@ -150,10 +150,12 @@ public class Shape : DraggableObject
         switch (shapeType){
             case ShapeType.Star:
                 starCompoundColliders.SetActive(true);
+                heartCompoundColliders.SetActive(false);
                 shapeCollider.isTrigger = true;
             break;
             case ShapeType.Heart:
                 heartCompoundColliders.SetActive(true);
+                starCompoundColliders.SetActive(false);
                 shapeCollider.isTrigger = true;
             break;
             default:
@@ -179,10 +181,12 @@ public class Shape : DraggableObject
         {
             case ShapeType.Star:
                 starCompoundColliders.SetActive(true);
+                heartCompoundColliders.SetActive(false);
                 shapeCollider.isTrigger = true;
                 break;
             case ShapeType.Heart:
                 heartCompoundColliders.SetActive(true);
+                starCompoundColliders.SetActive(false);
                 shapeCollider.isTrigger = true;
                 break;
             default:
@@ -252,10 +256,12 @@ public class Shape : DraggableObject
         switch (nextShapeType){
             case ShapeType.Star:
                 starCompoundColliders.SetActive(true);
+                heartCompoundColliders.SetActive(false);
                 shapeCollider.isTrigger = true;
                 break;
             case ShapeType.Heart:
                 heartCompoundColliders.SetActive(true);
+                starCompoundColliders.SetActive(false);
                 shapeCollider.isTrigger = true;
                 break;
             default:

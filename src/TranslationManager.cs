@@ -189,6 +189,8 @@ public class TranslationManager {
 	{
 		currentLangCode = tabLanguages [pLanguageIndex];
 		currentLangIndex = pLanguageIndex;
+		PlayerPrefs.SetString ("language", currentLangCode);
+		PlayerPrefs.Save ();
 		if (OnLanguageChanged != null && pTriggerListeners) {
 			OnLanguageChanged ();
 		}

@@ -92,6 +92,8 @@ public class UIFade : UnityEngine.MonoBehaviour
         float pDuration,
         float pScaleTo)
     {
+		iTween.Stop(gameObject);
+
 		iTween.ValueTo(gameObject,
 			iTween.Hash(
 			"from",

@@ -60,6 +60,8 @@ public class UIImageFade : UnityEngine.MonoBehaviour
 		float pDuration,
 		float pScaleTo)
 	{
+		iTween.Stop(gameObject);
+
 		iTween.ValueTo(gameObject,
 			iTween.Hash(
 				"from",

@@ -64,6 +64,7 @@ namespace Tests
             Assert.False(oval.holeCompleted);
             Assert.Equal(0, kid.GetColorMastery(ShapeColor.Blue) + kid.GetShapeMastery(ShapeType.Oval) + kid.GetShapeMastery(ShapeType.Rectangle));
 
+            TranslationManager.Instance.SetLanguage("pl"); // a language without its own voice speaks English
             string said = Drag(rectangle, Holes().Single(h => h.shape == ShapeType.Rectangle)) + Play.Do("wait 1");
             Assert.Equal((1, 1), (kid.GetColorMastery(ShapeColor.Red), kid.GetShapeMastery(ShapeType.Rectangle)));
             Assert.Contains("Sound en_color_red", said);
@@ -120,6 +121,14 @@ namespace Tests
                     Assert.True(still[i] < 10, moving[i].shape + " stands still");
                 }
             }
+            // A star taken again from the pool as a heart, then turned into a star, collides as its new shape only.
+            ShapeFactory factory = Play.Find<ShapeFactory>();
+            Shape star = moving.Single(s => s.shape == ShapeType.Star);
+            factory.FreeShape(star);
+            Assert.Same(star.gameObject, factory.GetShape(ShapeType.Heart, ShapeColor.Red));
+            Assert.Equal((false, true), (star.transform.Find("StarColliders").gameObject.activeSelf, star.transform.Find("HeartColliders").gameObject.activeSelf));
+            factory.ModifyCurrentShape(star, ShapeType.Star, star.transform.position);
+            Assert.Equal((true, false), (star.transform.Find("StarColliders").gameObject.activeSelf, star.transform.Find("HeartColliders").gameObject.activeSelf));
 
             Play.Enter(GameModes.Colors, 8); // the blue circle explodes
             Shape circle = Shapes().Single(s => s.exploding);

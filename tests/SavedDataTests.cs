@@ -38,6 +38,19 @@ namespace Tests
             Assert.Equal(new short[] { 1, 1, 2, 16 }, new[] { 20, 22, 32, 34 }.Select(at => BitConverter.ToInt16(wav, at)));
             Assert.Equal(kept.Select(s => (short)(s * 32767)), Enumerable.Range(0, 40).Select(i => BitConverter.ToInt16(wav, 44 + 2 * i)));
 
+            // Stereo: both channels are trimmed together, by whole frames, and all of them are saved.
+            float[] stereo = new float[200];
+            for (int i = 81; i < 120; i++) stereo[i] = 0.5f;
+            clip = AudioClip.Create("stereo", 100, 2, 100, false);
+            clip.SetData(stereo, 0);
+            trimmed = FileManager.TrimSilence(clip, 0.1f);
+            kept = new float[trimmed.samples * 2];
+            trimmed.GetData(kept, 0);
+            Assert.Equal(stereo.Skip(60).Take(80), kept);
+            FileManager.SaveAudioClip(trimmed, "parentsSounds/stereo");
+            wav = File.ReadAllBytes(Path.Combine(Play.DataPath, "parentsSounds", "stereo.wav"));
+            Assert.Equal((44 + 160, 160), (wav.Length, BitConverter.ToInt32(wav, 40)));
+
             FileManager.DeleteAudioClip("parentsSounds/voice"); // no extension added here
             Assert.True(File.Exists(path));
             FileManager.DeleteAudioClip("parentsSounds/voice.wav");
@@ -233,6 +246,7 @@ namespace Tests
 
             File.WriteAllText(file, "<ContentManifestData><android>");
             Assert.False(FileManager.IsCorrectXml(file));
+            Assert.Null(FileManager.DeserializeData<ContentManifestData>(file));
             File.Delete(file);
             Assert.False(FileManager.IsCorrectXml(file));
             Assert.Null(FileManager.DeserializeData<ContentManifestData>(file));

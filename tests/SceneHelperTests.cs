@@ -32,9 +32,12 @@ namespace Tests
             Assert.Equal(rest, spider.position.y, 2);
             Assert.True(thread.enabled && thread.color.a == 1f);
             Assert.NotEqual(icebergStart, iceberg.anchoredPosition);
-            Play.Run(9.5f);
+            Play.Run(9f);
+            Assert.True(iceberg.anchoredPosition.x > 0f); // past the origin, on its way to 1000 to the right
+            Play.Run(0.5f);
             Assert.True(iceberg == null);
             Assert.False(Find("Canvas/Dashboard/MainMenu/AppleBallons").activeSelf);
+            Assert.True(new GameObject("AnyPlatform").AddComponent<DisableForPlatform>().gameObject.activeSelf);
 
             // The first colour level with a machine: its letters land with a sound.
             AccountManager.Instance.CurrentKid.state.InitGameStateModes();
@@ -66,6 +69,28 @@ namespace Tests
             Play.Frames(5);
             Assert.True(shape.transform.position.x > dropped + 0.5f);
             Assert.True(line == null || line.startColor.a == 1f);
+            // It pushes at each physics step: in a frame, two steps of 1/60 s or four of 1/120 s give the same speed.
+            Rigidbody body = shape.GetComponent<Rigidbody>();
+            Vector3 start = Find("GroundOne/ConveyorBelt").transform.position + new Vector3(-2f, 0f, 0f);
+            float[] speed = new float[2];
+            for (int i = 0; i < 2; i++)
+            {
+                Time.fixedDeltaTime = 1f / (60 * (i + 1));
+                shape.transform.position = start;
+                Play.Frames(1);
+                shape.transform.position = start;
+                body.velocity = Vector3.zero;
+                Play.Frames(1);
+                speed[i] = body.velocity.x;
+            }
+            Time.fixedDeltaTime = 0.02f;
+            Assert.InRange(speed[1], speed[0] * 0.9f, speed[0] * 1.1f);
+            // A copy destroyed on it is let go.
+            GameObject copy = Object.Instantiate(shape.gameObject, start, Quaternion.identity);
+            Play.Frames(1);
+            Object.Destroy(copy);
+            Play.Frames(2);
+            Assert.DoesNotContain(Host.Output, text => text.StartsWith("MissingReferenceException"));
             // Into a hole of its shape: the trail is left behind, then removed.
             foreach (ObjectiveHole hole in Object.FindObjectsOfType<ObjectiveHole>())
             {
@@ -88,7 +113,14 @@ namespace Tests
             Assert.Equal(fish.position, shadow.position);
             Play.Find<RewardBookManager>().OpenBook();
             Play.Frames(2);
+            MultiTouchButton bell = Find("RewardBook/Bell").GetComponent<MultiTouchButton>();
+            int heard = 0;
+            bell.AddObserverOnClicked(o => heard += 1);
+            bell.AddObserverOnClicked(o => heard += 10);
+            bell.AddObserverUpComplete(o => heard += 100);
+            bell.AddObserverUpComplete(o => heard += 1000);
             Assert.Contains("Sound Bell", Play.Do("tap RewardBook/Bell"));
+            Assert.Equal(1111, heard); // every observer hears the tap
             Transform ball = Find("RewardBook/Ball").transform, ice = Find("RewardBook/IceCube").transform, puck = Find("RewardBook/Puck").transform;
             float ground = ball.position.y, top = ground, iceX = ice.position.x, puckX = puck.position.x;
             Play.Do("tap RewardBook/Ball");

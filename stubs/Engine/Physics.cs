@@ -2,7 +2,7 @@
 // MeshCollider the bounds of its mesh). A Rigidbody falls under gravity, moves by its velocity under its
 // constraints and stops against solid colliders (resting on the one below, with plain friction).
 // Touching boxes send OnCollision*/OnTrigger* to both objects' scripts; Physics.Raycast hits the boxes.
-// Physics2D answers from 2D boxes in the XY plane.
+// Physics2D answers from 2D boxes in the XY plane. A force on a destroyed Rigidbody throws, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +10,12 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+    /// <summary>Thrown on a use of a component that has been destroyed.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
@@ -95,6 +101,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
         public void AddForce(Vector3 force, ForceMode mode)
         {
+            if (destroyed) throw new MissingReferenceException("The object of type 'Rigidbody' has been destroyed but you are still trying to access it.");
             switch (mode)
             {
                 case ForceMode.Force: pendingForce += force / mass; break;
