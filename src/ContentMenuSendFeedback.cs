@@ -34,6 +34,7 @@ public class ContentMenuSendFeedback : AbstractSpecificContentMenu
 
         this.imgCoordError.SetActive(false);
         this.imgFeedbackError.SetActive(false);
+        this.currentErrorObject = null;
 
         if (this.txtEmail.text == string.Empty && AccountManager.Instance.IsConnected())
         {

@@ -34,10 +34,11 @@ public class FileManager
         string tmpFilePath = filePath + ".tmp";
         try
         {
-            System.IO.FileStream oStream = new System.IO.FileStream(tmpFilePath, System.IO.FileMode.Create);
-            TextWriter oWriter = new StreamWriter(oStream, Encoding.Unicode);
-            XmlMapper.Serialize(oWriter, data);
-            oStream.Close();
+            using (System.IO.FileStream oStream = new System.IO.FileStream(tmpFilePath, System.IO.FileMode.Create))
+            {
+                TextWriter oWriter = new StreamWriter(oStream, Encoding.Unicode);
+                XmlMapper.Serialize(oWriter, data);
+            }
 
             if (System.IO.File.Exists(filePath))
             {
@@ -70,9 +71,10 @@ public class FileManager
         T tmp = default(T);
         try
         {
-            StreamReader reader = new StreamReader(filePath);
-            tmp = (T)XmlMapper.Deserialize(reader);
-            reader.Close();
+            using (StreamReader reader = new StreamReader(filePath))
+            {
+                tmp = (T)XmlMapper.Deserialize(reader);
+            }
             return tmp;
         }
         catch (XmlException)
@@ -187,6 +189,9 @@ public class FileManager
         }
 
         float[] samp = new float[clip.samples * clip.channels];
+        // Copies all the clip's sample data out and forwards it with the clip's channel count and
+        // frequency, so the trimmed clip keeps the source format.
+        clip.GetData(samp, 0);
         if (DEBUG)
         {
             bool isAllZero = true;
@@ -199,9 +204,6 @@ public class FileManager
                 Debug.Log("All values are 0 !!");
             }
         }
-        // Copies all the clip's sample data out and forwards it with the clip's channel count and
-        // frequency, so the trimmed clip keeps the source format.
-        clip.GetData(samp, 0);
 
         return TrimSilence(new List<float>(samp), min, padding, clip.channels, clip.frequency);
     }

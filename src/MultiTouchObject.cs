@@ -82,7 +82,7 @@ public class MultiTouchObject : MonoBehaviour
             bool exist = false;
             Vector3 t = GetTouchPosition();
 
-            exist = t != default(Vector3);
+            exist = System.Array.Exists(Input.touches, touch => touch.fingerId == currentFingerId);
 
             if (exist)
             {
