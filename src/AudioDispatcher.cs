@@ -274,7 +274,7 @@ public class AudioDispatcher : MonoBehaviour
 
             DispatchColorAudio(shapeColor);
         }
-        else if (TranslationManager.Instance.GetLanguageCode() == "en" || compositeAudios == null)
+        else if (compositeAudios == null) // English, and the languages without a voice of their own
         {
             DispatchColorAudio(shapeColor);
 
