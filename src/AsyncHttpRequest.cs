@@ -50,19 +50,19 @@ public class AsyncHttpRequest : MonoBehaviour {
     //POST or GET request with texture or bytes response.
     private IEnumerator PostGetRequest(Task task) {
         WWW request = null;
-        Dictionary<string, string> hash = PerformHeaderRequest(task);
+        Dictionary<string, string> headers = PerformHeaderRequest(task);
 
         //Checkout type request.
         if (task.TypeRequest().Equals(ConstantRequest.POST_REQUEST)) {
-            request = new WWW(task.GetUrl(), task.Param(), hash);
+            request = new WWW(task.GetUrl(), task.Param(), headers);
             if (DEBUG) Debug.Log("POST " + task.GetUrl() + " / " + Encoding.Default.GetString(task.Param()));
         } else if (task.TypeRequest().Equals(ConstantRequest.GET_REQUEST)) {
             if (task.Param() != null) {
                 // The parameter bytes are decoded as UTF-8 and appended to the URL unchanged, so
                 // the caller must supply any "?" and "&" separators.
-                string alpha = AsyncHttpRequest.UTF8Encoder.GetString(task.Param(), 0, task.Param().Length);
-                request = new WWW(task.GetUrl() + alpha);
-                if (DEBUG) Debug.Log("GET " + task.GetUrl() + alpha);
+                string query = AsyncHttpRequest.UTF8Encoder.GetString(task.Param(), 0, task.Param().Length);
+                request = new WWW(task.GetUrl() + query);
+                if (DEBUG) Debug.Log("GET " + task.GetUrl() + query);
             } else {
                 request = new WWW(task.GetUrl());
                 if (DEBUG) Debug.Log("GET " + task.GetUrl());
@@ -126,13 +126,13 @@ public class AsyncHttpRequest : MonoBehaviour {
     //Create Dictionnary for params.
     private Dictionary<string, string> PerformHeaderRequest(Task task) {
         // Only Content-Type is ever set; a task without one yields an empty header dictionary.
-        Dictionary<string, string> hashTable = new Dictionary<string, string>();
+        Dictionary<string, string> headers = new Dictionary<string, string>();
 
         if (task.ContentType() != null) {
-            hashTable.Add("Content-Type", task.ContentType());
+            headers.Add("Content-Type", task.ContentType());
         }
             
-        return hashTable;
+        return headers;
     }
 
     //Send response to callback.

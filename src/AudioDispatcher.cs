@@ -105,7 +105,7 @@ public class AudioDispatcher : MonoBehaviour
 
         CollisionPair pair = new CollisionPair
         {
-            gameoObjectOne = gameObjectOne,
+            gameObjectOne = gameObjectOne,
             gameObjectTwo = gameObjectTwo
         };
 
@@ -130,7 +130,7 @@ public class AudioDispatcher : MonoBehaviour
     {
         CollisionPair pair = new CollisionPair
         {
-            gameoObjectOne = gameObjectOne,
+            gameObjectOne = gameObjectOne,
             gameObjectTwo = gameObjectTwo
         };
 

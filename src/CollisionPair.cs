@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CollisionPair
 {
-    public GameObject gameoObjectOne;
+    public GameObject gameObjectOne;
 
     public GameObject gameObjectTwo;
 
@@ -13,12 +13,12 @@ public class CollisionPair
     /// <returns></returns>
     public bool ComparePair(CollisionPair otherPair)
     {
-        if (gameoObjectOne == otherPair.gameoObjectOne && gameObjectTwo == otherPair.gameObjectTwo)
+        if (gameObjectOne == otherPair.gameObjectOne && gameObjectTwo == otherPair.gameObjectTwo)
         {
             return true;
         }
 
-        if (gameoObjectOne == otherPair.gameObjectTwo && gameObjectTwo == otherPair.gameoObjectOne)
+        if (gameObjectOne == otherPair.gameObjectTwo && gameObjectTwo == otherPair.gameObjectOne)
         {
             return true;
         }

@@ -108,7 +108,7 @@ public class DraggableObject : MultiTouchObject {
         LayerMask layermask = 1 << LayerMask.NameToLayer("DragRestriction");
         Ray ray = new Ray();
         ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(pPosition));
-        RaycastHit2D[] hits2 = Physics2D.GetRayIntersectionAll(ray, 100, layermask);
-        return hits2.Length > 0;
+        RaycastHit2D[] hits = Physics2D.GetRayIntersectionAll(ray, 100, layermask);
+        return hits.Length > 0;
     }
 }

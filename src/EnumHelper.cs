@@ -76,13 +76,13 @@ public static class EnumHelper
     {
         Array values = Enum.GetValues(typeof(ShapeColor));
 
-        ShapeColor randomType;
+        ShapeColor randomColor;
         do
         {
-            randomType = (ShapeColor)values.GetValue(UnityEngine.Random.Range(0, values.Length));
+            randomColor = (ShapeColor)values.GetValue(UnityEngine.Random.Range(0, values.Length));
         }
-        while (randomType == colorToDiscard);
+        while (randomColor == colorToDiscard);
 
-        return randomType;
+        return randomColor;
     }
 }

@@ -439,8 +439,8 @@ public class FileManager
         Byte[] subChunk1 = BitConverter.GetBytes(16);
         fileStream.Write(subChunk1, 0, 4);
 
-        UInt16 two = 1;
-        Byte[] audioFormat = BitConverter.GetBytes(two);
+        UInt16 pcmFormat = 1;
+        Byte[] audioFormat = BitConverter.GetBytes(pcmFormat);
         fileStream.Write(audioFormat, 0, 2);
 
         // The channel count is a 4-byte int, but only its first two bytes are written, which hold

@@ -326,11 +326,11 @@ public class KidState
     }
     
     /// <summary>
-    /// Compares total play time only, and a tie counts as more advanced; otherKid must not be null.
+    /// Compares total play time only, and a tie counts as more advanced; otherState must not be null.
     /// </summary>
-    public bool IsMoreAdvancedThan(KidState otherKid)
+    public bool IsMoreAdvancedThan(KidState otherState)
     {
-        return this.totalTime >= otherKid.totalTime;
+        return this.totalTime >= otherState.totalTime;
     }
     
     /// <summary>

@@ -16,10 +16,10 @@ public class KidManagement : MonoBehaviour
     private void OnEnable()
     {
         this.txtSearchField.text = string.Empty;
-        this.RefreshFriendList();
+        this.RefreshKidList();
     }
 
-    private void RefreshFriendList()
+    private void RefreshKidList()
     {
         if (this.lstKidItems != null)
         {

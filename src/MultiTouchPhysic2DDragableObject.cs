@@ -43,12 +43,12 @@ public class MultiTouchPhysic2DDragableObject : MultiTouchObject
 
             GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 
-            Vector3 s = WorldPosition + decalDrag;
+            Vector3 mousePos = WorldPosition + decalDrag;
 
             Vector3 dir = destPos - transform.position;
-            float distance = Vector2.Distance(s, transform.position);
-            float f = distance * inertiaForce;
-            GetComponent<Rigidbody2D>().AddForce(dir.normalized * f);
+            float distance = Vector2.Distance(mousePos, transform.position);
+            float force = distance * inertiaForce;
+            GetComponent<Rigidbody2D>().AddForce(dir.normalized * force);
         }
 
         inDrag = false;
@@ -62,30 +62,30 @@ public class MultiTouchPhysic2DDragableObject : MultiTouchObject
         {
             GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 
-            Vector3 s = WorldPosition;
+            Vector3 targetPos = WorldPosition;
             if (anchorTransform != null && Vector3.Distance(WorldPosition + decalDrag, anchorTransform.position) < DISTANCE_TO_ANCHOR)
             {
-                s = anchorTransform.position;
+                targetPos = anchorTransform.position;
             }
             else
             {
-                s += decalDrag;
+                targetPos += decalDrag;
             }
 
-            if (s != default(Vector3))
+            if (targetPos != default(Vector3))
             {
-                destPos = s;
+                destPos = targetPos;
             }
 
             Vector3 dir = destPos - transform.position;
             float distance = Vector2.Distance(destPos, transform.position);
-            float f = moveSpeed;
+            float localMoveSpeed = moveSpeed;
             if (distance < DISTANCE_TO_SLOW)
             {
-                f *= distance / DISTANCE_TO_SLOW;
+                localMoveSpeed *= distance / DISTANCE_TO_SLOW;
             }
 
-            GetComponent<Rigidbody2D>().AddForce(dir.normalized * f);
+            GetComponent<Rigidbody2D>().AddForce(dir.normalized * localMoveSpeed);
         }
     }
 }

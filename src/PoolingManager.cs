@@ -65,11 +65,11 @@ public class PoolingManager : MonoBehaviour
 				}
 			}
 			if(instance == null){
-				instance = CeateNewObject(pPrefab);
+				instance = CreateNewObject(pPrefab);
 				listInstances.Add(instance);
 			}
 		}else{
-			instance = CeateNewObject(pPrefab);
+			instance = CreateNewObject(pPrefab);
 			List<Transform> listInstances = new List<Transform>();
 			listInstances.Add(instance);
 			instanciedObjects.Add(pPrefab.name,listInstances);
@@ -87,7 +87,7 @@ public class PoolingManager : MonoBehaviour
 	/// </summary>
 	/// <returns>The new object</returns>
 	/// <param name="pPrefab">P prefab.</param>
-	private Transform CeateNewObject(Transform pPrefab){
+	private Transform CreateNewObject(Transform pPrefab){
 		Transform instance = Instantiate(pPrefab);
 		// Pooled copies become children of the manager's object.
 		instance.parent = transform;

@@ -478,13 +478,13 @@ public class RequestManager
 	{
 		// The TaskManager is looked up by GameObject name on every call and created with its
 		// component if absent; the request itself is sent by TaskManager, not here.
-		GameObject requestTest = GameObject.Find ("TaskManager");
-		if (requestTest == null) {
-			requestTest = new GameObject ("TaskManager");
-			requestTest.AddComponent<TaskManager> ();
+		GameObject taskManagerObject = GameObject.Find ("TaskManager");
+		if (taskManagerObject == null) {
+			taskManagerObject = new GameObject ("TaskManager");
+			taskManagerObject.AddComponent<TaskManager> ();
 		}
 		
-		requestTest.GetComponent<TaskManager> ().AddTaskToExecute (task);
+		taskManagerObject.GetComponent<TaskManager> ().AddTaskToExecute (task);
 	}
 
 	

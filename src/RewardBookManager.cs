@@ -64,12 +64,12 @@ public class RewardBookManager : MonoBehaviour
 		sceneMultiTouchManager.SetCamera(bookCamera);
         sceneMultiTouchManager.EnableAllTouches();
 
-        int randomMinigameController = 0;
+        int randomMinigameIndex = 0;
         do { 
-            randomMinigameController = Random.Range(0, minigameControllers.Length);
-        } while (lastMinigame == randomMinigameController);
-        lastMinigame = randomMinigameController;
-        MinigameControllerInitialization(minigameControllers[randomMinigameController]);
+            randomMinigameIndex = Random.Range(0, minigameControllers.Length);
+        } while (lastMinigame == randomMinigameIndex);
+        lastMinigame = randomMinigameIndex;
+        MinigameControllerInitialization(minigameControllers[randomMinigameIndex]);
     }
 
     public void OpenLastScene()

@@ -100,7 +100,7 @@ public class Shape : DraggableObject
 
     public void SetNewInitialPosition(Vector3 newInitialPosition)
     {
-        this.SetToCollisionlLayer();
+        this.SetToCollisionLayer();
         this.initialPosition = newInitialPosition;
         this.transform.position = this.initialPosition;
 
@@ -217,17 +217,17 @@ public class Shape : DraggableObject
         this.moving = otherShape.moving;
         this.movementDirection = otherShape.movementDirection;
         this.exploding = otherShape.exploding;
-        Vector3 zero = Vector3.zero;
-        zero.y = transform.position.y;
+        Vector3 contactPoint = Vector3.zero;
+        contactPoint.y = transform.position.y;
 
         if(otherShape.shape != this.shape ){
             this.changingShapeThroughLevelChange = true;
-            SwitchShape(otherShape.shape, otherShape.shapeMeshFilter.mesh, otherShape.shapeCollider.sharedMesh, zero);
+            SwitchShape(otherShape.shape, otherShape.shapeMeshFilter.mesh, otherShape.shapeCollider.sharedMesh, contactPoint);
         }
 
         if (otherShape.color != this.color)
         {
-            SetShapeColor(otherShape.color, zero);
+            SetShapeColor(otherShape.color, contactPoint);
         }
     }
 
@@ -464,12 +464,12 @@ public class Shape : DraggableObject
         StartCoroutine(Unlock(delay));
     }
 
-    public void SetToCollisionlLayer ()
+    public void SetToCollisionLayer ()
     {
         this.SetLayerRecursively(this.gameObject, 9);
     }
 
-    public void SetToFreefalllLayer ()
+    public void SetToFreefallLayer ()
     {
         this.SetLayerRecursively(this.gameObject, 12);
     }
@@ -577,7 +577,7 @@ public class Shape : DraggableObject
 
                     UnfreezeHeight();
 
-                    SetToFreefalllLayer();
+                    SetToFreefallLayer();
                     InDrag = false;
                     rigidBody.velocity = Vector3.zero;
 
@@ -691,7 +691,7 @@ public class Shape : DraggableObject
         collidingHoles.Clear();
         GetComponent<Rigidbody>().velocity = Vector3.zero;
 
-        this.SetToCollisionlLayer();
+        this.SetToCollisionLayer();
 
         Vector3 positionWithHeightOffset = initialPosition;
         positionWithHeightOffset.y += 14;

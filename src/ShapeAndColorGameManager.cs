@@ -745,7 +745,7 @@ public class ShapeAndColorGameManager : MonoBehaviour
 
         yield return Yielders.Get(0.5f);
 
-        lastCorrectFallenShape.SetToCollisionlLayer();
+        lastCorrectFallenShape.SetToCollisionLayer();
 
         if (waitForPurchaseCompletion)
         {

@@ -12,17 +12,17 @@ public class ThreadedJob {
     public Action JobFinished;
 
     public void Start() {
-        SynchronizationContext frame = SynchronizationContext.Current;
+        SynchronizationContext mainThreadContext = SynchronizationContext.Current;
         System.Threading.Tasks.Task.Run(delegate {
             try {
                 if (Execute != null)
                     Execute();
             } catch (Exception exception) {
-                frame.Post(delegate { Debug.LogError("ThreadedJob : " + exception); }, null);
+                mainThreadContext.Post(delegate { Debug.LogError("ThreadedJob : " + exception); }, null);
                 return;
             }
 
-            frame.Post(delegate {
+            mainThreadContext.Post(delegate {
                 if (JobFinished != null)
                     JobFinished();
             }, null);

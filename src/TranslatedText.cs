@@ -90,14 +90,14 @@ public class TranslatedText : MonoBehaviour {
 			// don't reload the resource.
 			if(!LblText.font.name.ToLower().Contains("jaapokki"))
 			{
-				Font fontMochi = Resources.Load<Font>("Fonts/Jaapokki-Regular") ;
+				Font fontJaapokki = Resources.Load<Font>("Fonts/Jaapokki-Regular") ;
 
 				// The text field is already filled at this point, because LblText was read just
 				// above.
 				text.fontSize = originalTextSize;
 				text.resizeTextForBestFit = true;
 
-				LblText.font = fontMochi;
+				LblText.font = fontJaapokki;
 			}
 		}
 	}
