@@ -239,8 +239,7 @@ public sealed class AccountManager
             }
             if (!found)
             {
-                KidData newKid = Instance.CreateLocalKid(unloggedKid.firstname, unloggedKid.state);
-                return newKid;
+                return Instance.CreateLocalKid(unloggedKid.firstname, unloggedKid.state);
             }
         }
         return null;
@@ -651,8 +650,7 @@ public sealed class AccountManager
 
     public string GetLinkSpot()
     {
-        string generation = "/android-hd/";
-        return AppSettings.serverHost + "/embed/catalog/" + Instance.Language() + generation + AppSettings.appName;
+        return AppSettings.serverHost + "/embed/catalog/" + Instance.Language() + "/android-hd/" + AppSettings.appName;
     }
 
     public void SetAllKidsSent()

@@ -204,8 +204,7 @@ public class AppSettings
 
     public static bool IsHD()
     {
-        bool isHD = Screen.height > 768;
-        return isHD;
+        return Screen.height > 768;
     }
 
     public static string CurrentDevice()

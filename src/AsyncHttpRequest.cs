@@ -106,9 +106,7 @@ public class AsyncHttpRequest : MonoBehaviour {
 	// Waits frame by frame until the request finishes, so the isDone check below always holds.
 	while (true) {
 	    yield return null;
-	    bool done = true;
-	    done &= req.isDone;
-	    if (done) {
+	    if (req.isDone) {
 		break;
 	    }
 	}

@@ -8,9 +8,7 @@ public class ContentMenuMoreApps : AbstractSpecificWebContentMenu
 
         string language = TranslationManager.Instance.GetLanguageCode();
 
-        string url = "https://www.edokiacademy.com/embed/catalog/" + language + "/Tallavan";
-
-        this.url = url;
+        this.url = "https://www.edokiacademy.com/embed/catalog/" + language + "/Tallavan";
     }
 
     private void OnEnable()

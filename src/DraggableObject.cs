@@ -106,8 +106,7 @@ public class DraggableObject : MultiTouchObject {
     private bool IsInRestrictedZone(Vector2 pPosition)
     {
         LayerMask layermask = 1 << LayerMask.NameToLayer("DragRestriction");
-        Ray ray = new Ray();
-        ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(pPosition));
+        Ray ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(pPosition));
         RaycastHit2D[] hits = Physics2D.GetRayIntersectionAll(ray, 100, layermask);
         return hits.Length > 0;
     }

@@ -150,21 +150,17 @@ public class EncodeJSON
     public static string CreateParam_RequestLogout()
     {
         Dictionary<string, object> tab_request = new Dictionary<string, object>(4);
-        string token;
 
         // The body holds nothing but the token of the account currently held by AccountManager.
-        token = AccountManager.Instance.TokenAccount();
-        tab_request.Add("token",token);
+        tab_request.Add("token", AccountManager.Instance.TokenAccount());
         return Json.jsonEncode(tab_request);
     }
 
     public static string CreateParam_RequestFetch()
     {
-        string ret;
         // Returns a URL query string, not JSON. CreateParam_RequestChain appends it to the fetch
         // resource path, and the token is concatenated as it is, without URL escaping.
-        ret = "?token=" + AccountManager.Instance.TokenAccount();
-        return ret;
+        return "?token=" + AccountManager.Instance.TokenAccount();
     }
 
     /// <summary>
@@ -482,8 +478,7 @@ public class EncodeJSON
             &&	kids[i].flagSend == KidFlagSend.STATE_NONE)
             {
                 Dictionary<string, object> tab = new Dictionary<string, object>(3); 
-				string metho = ConstantRequest.PUT_REQUEST;
-                tab.Add("method", metho);
+                tab.Add("method", ConstantRequest.PUT_REQUEST);
                 // The kid's id is appended to the kids path, so a kid with id 42 goes to the kids
                 // suffix followed by /42.
                 tab.Add("resource", ConstantRequest.URL_API_SUFFIX_KIDS + "/" + kids[i].id);
@@ -510,8 +505,7 @@ public class EncodeJSON
 			         kids[i].flagSend == KidFlagSend.STATE_NONE)
             {	
                 Dictionary<string, object> tab = new Dictionary<string, object>(3); 
-				string metho = ConstantRequest.POST_REQUEST;
-                tab.Add("method", metho);
+                tab.Add("method", ConstantRequest.POST_REQUEST);
                 tab.Add("resource", ConstantRequest.URL_API_SUFFIX_KIDS);
                 Dictionary<string, object> tab_param = CreateParam_RequestCreateKid(kids[i].firstname,kids[i].pictureData,kids[i].state,kids[i].gender);
                 tab.Add("body",tab_param);

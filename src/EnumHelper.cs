@@ -45,17 +45,14 @@ public static class EnumHelper
     {
         Type enumType = typeof(T);
 
-        string[] enumValList = Enum.GetNames(enumType);
-        return enumValList;
+        return Enum.GetNames(enumType);
     }
 
     public static ShapeType GetRandomShapeEnum()
     {
         Array values = Enum.GetValues(typeof(ShapeType));
 
-        ShapeType randomType = (ShapeType)values.GetValue(UnityEngine.Random.Range(0, values.Length));
-
-        return randomType;
+        return (ShapeType)values.GetValue(UnityEngine.Random.Range(0, values.Length));
     }
 
     public static ShapeType GetRandomShapeEnum(ShapeType shapeToDiscard)

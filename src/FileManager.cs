@@ -394,8 +394,7 @@ public class FileManager
             isAllZero = samples[i] == 0 && isAllZero;
 
             intData[i] = (short)(samples[i] * rescaleFactor);
-            Byte[] byteArr = new Byte[2];
-            byteArr = BitConverter.GetBytes(intData[i]);
+            Byte[] byteArr = BitConverter.GetBytes(intData[i]);
             byteArr.CopyTo(bytesData, i * 2);
         }
         if (DEBUG)

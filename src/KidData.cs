@@ -239,10 +239,7 @@ public class KidData
     {
         get 
         {
-            string fname = firstname;
-            fname = fname.Replace("Kid",TranslationManager.Instance.Translate("kidName"));
-
-           return fname;
+           return firstname.Replace("Kid",TranslationManager.Instance.Translate("kidName"));
         }
     }
 }

@@ -21,7 +21,7 @@ public class MachineTutorialManager : MonoBehaviour
     {
         if (doInitialiseTutorial)
         {
-            currentHelpArrow = (GameObject)Instantiate(tutorialArrowPrefab);
+            currentHelpArrow = Instantiate(tutorialArrowPrefab);
             currentHelpArrow.GetComponent<HelpingArrow>().SetupHelpArrow(tutorialShape, tutorialMachine);
 
             doInitialiseTutorial = false;

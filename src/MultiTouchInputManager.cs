@@ -142,13 +142,10 @@ public class MultiTouchInputManager : MonoBehaviour
         {
             RaycastHit hit;
             Ray ray = currentCamera.ScreenPointToRay(pScreenPos);
-            Transform tmpTransform = default(Transform);
             
             if (Physics.Raycast(ray, out hit, 100))
             {
-                tmpTransform = hit.transform;
-
-                foundObject = tmpTransform.GetComponent<MultiTouchObject>();
+                foundObject = hit.transform.GetComponent<MultiTouchObject>();
 
                 Renderer r = hit.collider.transform.GetComponent<Renderer>();
                 if (r == null)

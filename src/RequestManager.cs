@@ -11,7 +11,6 @@
 using System;
 using System.IO;
 using System.Net.Sockets;
-using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -66,10 +65,7 @@ public class RequestManager
 	{
 		// Uses the UTF8Encoding instance exposed by AsyncHttpRequest; a null string makes GetBytes
 		// throw ArgumentNullException.
-		UTF8Encoding _encoder;
-		_encoder = AsyncHttpRequest.UTF8Encoder;
-
-		return _encoder.GetBytes( str);
+		return AsyncHttpRequest.UTF8Encoder.GetBytes( str);
 	}
 
 	public void RequestEnter (string emailUser, string passwordUser, Action<ResponseRequest> callback)

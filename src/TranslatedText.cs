@@ -38,7 +38,7 @@ public class TranslatedText : MonoBehaviour {
 			Translate();	
 		}
 
-		TranslationManager.Instance.AddLanguageChangedObserver(new TranslationManager.StatusUpdateLanguageChanged(Translate));
+		TranslationManager.Instance.AddLanguageChangedObserver(Translate);
 		RefreshFontToUse ();
 	}
 	
@@ -64,7 +64,7 @@ public class TranslatedText : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		TranslationManager.Instance.RemoveLanguageChangedObserver(new TranslationManager.StatusUpdateLanguageChanged(Translate));
+		TranslationManager.Instance.RemoveLanguageChangedObserver(Translate);
 	}
 	
 	public void RefreshFontToUse()
