@@ -248,9 +248,9 @@ public class RequestManager
         Task _task = new Task(ConstantRequest.URL_API+ConstantRequest.URL_API_SUFFIX_EVENT, ConstantRequest.POST_REQUEST, TypeTask.TASK_EVENTS, ConvertStringToByte(json), json, callback);
 
 		if (!AccountManager.Instance.IsConnected() && AppSettings.attachNonLoggedInKid) {
-			// State 1 is the same value RequestQueue.AddTask gives to a fresh state-0 task, so
-			// stored tasks already look queued.
-			_task.SetState (1);
+			// STATE_ADD_IN_LIST is the state RequestQueue.AddTask gives to a fresh STATE_NONE task,
+			// so stored tasks already look queued.
+			_task.SetState (ConstantRequest.STATE_ADD_IN_LIST);
 			PutInNonLoggedInKidTaskList (_task);
 		} else if (AccountManager.Instance.IsConnected()) {
 			ExecuteTask (_task);
@@ -616,8 +616,8 @@ public sealed class RequestQueue
 	/// </summary>
 	public void AddTask( Task task)
 	{
-		if (task.State () == 0)
-			task.SetState (1);
+		if (task.State () == ConstantRequest.STATE_NONE)
+			task.SetState (ConstantRequest.STATE_ADD_IN_LIST);
 
 		this.taskList.Add( task);
 	}

@@ -38,7 +38,7 @@ public class RewardBookManager : MonoBehaviour
     {
         minigameIsActive = false;
 
-		if (firstMinigamePressIndicator != null &&	AccountManager.Instance.user.levelsBetweenRewards	>= 16)
+		if (firstMinigamePressIndicator != null &&	AccountManager.Instance.user.levelsBetweenRewards	>= ContentMenuSettings.PENGUIN_FREQUENCY_MAX)
 		{
 			Destroy (firstMinigamePressIndicator); firstMinigamePressIndicator = null;
 		}

@@ -326,11 +326,11 @@ public class ShapeAndColorGameManager : MonoBehaviour
                     int columnPosition;
                     gameObjectGrid.FindObjectReference(dragableShape.gameObject, out rowPosition, out columnPosition);
 
-                    float x = groundBounds.min.x + (groundBounds.size.x / 5f) * rowPosition + shapeSize.x * (1.3f - rowPosition * 0.1f);
+                    float x = groundBounds.min.x + (groundBounds.size.x / GameLogicConstants.MaxRow) * rowPosition + shapeSize.x * (1.3f - rowPosition * 0.1f);
                     x = Mathf.Clamp(x, groundBounds.min.x + shapeSize.x, groundBounds.max.x - shapeSize.x);
                     position.x = x;
 
-                    float z = groundBounds.min.z + (groundBounds.size.z / 6f) * columnPosition + shapeSize.z * (1.3f - columnPosition * 0.1f);
+                    float z = groundBounds.min.z + (groundBounds.size.z / GameLogicConstants.MaxColumn) * columnPosition + shapeSize.z * (1.3f - columnPosition * 0.1f);
                     z = Mathf.Clamp(z, groundBounds.min.z + shapeSize.z, groundBounds.max.z - shapeSize.z);
                     position.z = z;
 
@@ -405,8 +405,8 @@ public class ShapeAndColorGameManager : MonoBehaviour
         int columnPosition;
         gameObjectGrid.FindGridSpace(addedObject, out rowPosition, out columnPosition, currentLevelHasTwoMachines);
 
-        position.x = groundBounds.min.x + (groundBounds.size.x / 5f) * rowPosition + extents.x * (1.3f - rowPosition * 0.1f);
-        position.z = groundBounds.min.z + (groundBounds.size.z / 6f) * columnPosition + extents.z * (1.3f - columnPosition * 0.1f);
+        position.x = groundBounds.min.x + (groundBounds.size.x / GameLogicConstants.MaxRow) * rowPosition + extents.x * (1.3f - rowPosition * 0.1f);
+        position.z = groundBounds.min.z + (groundBounds.size.z / GameLogicConstants.MaxColumn) * columnPosition + extents.z * (1.3f - columnPosition * 0.1f);
     }
 
     private void FindValidMachineSpawnPoint(GameObject addedObject, ref Vector3 position, bool bigMachine = false)
@@ -417,8 +417,8 @@ public class ShapeAndColorGameManager : MonoBehaviour
         int columnPosition;
         gameObjectGrid.FindGridSpaceForMachines(addedObject, out rowPosition, out columnPosition, bigMachine);
 
-        position.x = groundBounds.min.x + (groundBounds.size.x / 5f) * rowPosition + extents.x;
-        position.z = groundBounds.min.z + (groundBounds.size.z / 6f) * columnPosition + extents.z;
+        position.x = groundBounds.min.x + (groundBounds.size.x / GameLogicConstants.MaxRow) * rowPosition + extents.x;
+        position.z = groundBounds.min.z + (groundBounds.size.z / GameLogicConstants.MaxColumn) * columnPosition + extents.z;
     }
 
     private LevelData GetLevelData(GameModes gameMode, int level)
@@ -703,7 +703,7 @@ public class ShapeAndColorGameManager : MonoBehaviour
         // Open a book before beginning to pull up the ground sequence...
         if (currentGameMode != GameModes.Practice &&
             (((currentLevel + 1) % AccountManager.Instance.user.levelsBetweenRewards == 0 && 
-             AccountManager.Instance.user.levelsBetweenRewards < 16) || 
+             AccountManager.Instance.user.levelsBetweenRewards < ContentMenuSettings.PENGUIN_FREQUENCY_MAX) || 
              currentLevel == GetMaxLevel()))
         {
             rewardBookManager.PrepareToOpenBook();
@@ -814,7 +814,7 @@ public class ShapeAndColorGameManager : MonoBehaviour
                 rewardBookManager.OpenLastScene();
             }
             else if ((currentLevel + 1) % AccountManager.Instance.user.levelsBetweenRewards == 0 &&
-                AccountManager.Instance.user.levelsBetweenRewards < 16)
+                AccountManager.Instance.user.levelsBetweenRewards < ContentMenuSettings.PENGUIN_FREQUENCY_MAX)
             {
                 rewardBookManager.OpenBook();
             }
